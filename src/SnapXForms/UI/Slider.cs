@@ -1,0 +1,24 @@
+using System;
+
+namespace SnapXForms.UI
+{
+	public class Slider : Xamarin.Forms.Slider
+	{
+		public event EventHandler TouchDown;
+		public event EventHandler TouchUp;
+
+        /// <summary>
+        /// Delegates the platform side calls to raise TouchDown and TouchUp with this slider as
+        /// sender.
+        /// </summary>
+        public EventHandler TouchDownEvent { get; set; }
+        public EventHandler TouchUpEvent { get; set; }
+        public Slider()
+        {
+            TouchDownEvent = (a, b) => { TouchDown?.Invoke(this, EventArgs.Empty); };
+            TouchUpEvent = (a, b) => { TouchUp?.Invoke(this, EventArgs.Empty); };
+        }
+	}
+
+
+}
