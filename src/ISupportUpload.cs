@@ -1,5 +1,6 @@
 using System.CodeDom.Compiler;
 using System.ServiceModel;
+using SymeMex.Droid;
 
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
 [System.ServiceModel.ServiceContractAttribute(ConfigurationName = "ISupportUpload")]

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using SupportUploadShared;
+using SymeMex.Droid;
 
 
 [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -11,18 +12,6 @@ using SupportUploadShared;
 public class SupportUploadClient : System.ServiceModel.ClientBase<ISupportUpload>, ISupportUpload {
     
     public SupportUploadClient() {
-    }
-    
-    public SupportUploadClient(string endpointConfigurationName) : 
-            base(endpointConfigurationName) {
-    }
-    
-    public SupportUploadClient(string endpointConfigurationName, string remoteAddress) : 
-            base(endpointConfigurationName, remoteAddress) {
-    }
-    
-    public SupportUploadClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-            base(endpointConfigurationName, remoteAddress) {
     }
     
     public SupportUploadClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

@@ -7,6 +7,7 @@ using Android.App;
 using Android.OS;
 using Android.Content;
 using SymeMex;
+using SymeMex.Droid;
 namespace CyveNex
 {
     public static class SyncMessageConstants

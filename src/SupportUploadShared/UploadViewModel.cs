@@ -11,6 +11,7 @@ using SolvaTix;
 using CyveNex.WebServices;
 using System.Collections.Generic;
 using Android.App;
+using Localisation = SymeMex.Localisation;
 
 namespace SupportUploadShared
 {
@@ -40,8 +41,8 @@ namespace SupportUploadShared
         {
             Status = UploadStatus.UploadNotStarted;
 
-            System.ServiceModel.Channels.Binding binding = WebServiceSSLHelper.CreateBinding(false, "https://logsubmit.example/SupportUpload.svc");
-            var address = new EndpointAddress("https://logsubmit.example/SupportUpload.svc");
+            System.ServiceModel.Channels.Binding binding = WebServiceSSLHelper.CreateBinding(false, Settings.Instance.SupportUrl);
+            var address = new EndpointAddress(Settings.Instance.SupportUrl);
             supportclient = new SupportUploadClient(binding, address);
         }
 
@@ -262,9 +263,9 @@ namespace SupportUploadShared
         /// A failed service call is reported as ConnectionError and returns false, so callers only
         /// need to check the result and the error code.
         /// </summary>
-        public Boolean IsRefNoValid(string refNumber, out SolvaTix.ServerErrorCode errorcode)
+        public Boolean IsRefNoValid(string refNumber, out ServerErrorCode errorcode)
         {
-            errorcode = SolvaTix.ServerErrorCode.UnknownError;
+            errorcode = ServerErrorCode.UnknownError;
             Boolean isRefValid = false;
             try
             {
@@ -273,7 +274,7 @@ namespace SupportUploadShared
             catch (Exception ex)
             {
                 DrabeTor.Error("Exception attempting to valudate Ref no", ex);
-                errorcode = SolvaTix.ServerErrorCode.ConnectionError;
+                errorcode = ServerErrorCode.ConnectionError;
             }
             return isRefValid;
 
@@ -368,7 +369,7 @@ namespace SupportUploadShared
                 {
                     SolvaTix.DispatchAdapter.Invoke(delegate { UploadStatus = UploadStatus.UploadInProgress; UploadPercent = "0%"; });
                     int fileLength = SolvaTix.FileChunking.GetFileLength(UploadFilePath);
-                    SolvaTix.ServerErrorCode errorcode;
+                    ServerErrorCode errorcode;
                     // When the file fits in a single part the server is not asked which parts are
                     // missing, so this default makes the loop send part 1 only.
                     int[] missingParts = new int[] { 1 };
@@ -387,7 +388,7 @@ namespace SupportUploadShared
                         errorcode = supportclient.DoUpload(RefNumber, bytechunk, missingParts[i], numOfParts);
                         // Both PartialSuccess and Success mean the part was accepted; any other
                         // code marks the upload failed and stops sending further parts.
-                        if ((errorcode != SolvaTix.ServerErrorCode.PartialSuccess) && (errorcode != SolvaTix.ServerErrorCode.Success))  //If PartialSuccess or Sucess keep going
+                        if ((errorcode != ServerErrorCode.PartialSuccess) && (errorcode != ServerErrorCode.Success))  //If PartialSuccess or Sucess keep going
                         {
                             SolvaTix.DispatchAdapter.Invoke(delegate { UploadStatus = UploadStatus.UploadFailed; });
                             break;
@@ -431,9 +432,9 @@ namespace SupportUploadShared
         /// <summary>
         /// The error code is reset before the call so it has a value even if the call throws.
         /// </summary>
-        public Boolean IsRefNoValid(out SolvaTix.ServerErrorCode errorCode)
+        public Boolean IsRefNoValid(out ServerErrorCode errorCode)
         {
-            errorCode = SolvaTix.ServerErrorCode.UnknownError;
+            errorCode = ServerErrorCode.UnknownError;
             return IsRefNoValid(RefNumber, out errorCode);
         }
 

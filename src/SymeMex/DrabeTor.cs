@@ -2,6 +2,7 @@ using SolvaTix;
 using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
+using Microsoft.Extensions.Logging;
 
 namespace SymeMex
 {

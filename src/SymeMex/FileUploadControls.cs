@@ -57,7 +57,7 @@ namespace SymeMex
         }
 
         /// <summary>
-        /// Button ids look like action_type_[size_]name. For example, "upload_photo_medium_q1"
+        /// Button ids look like action_type_[size_]name. For example, "fileupload_photo_medium_q1"
         /// gives Upload, Photo, Medium, name "q1" and id "q1_1". With fewer than three pieces, the
         /// defaults remain and id and name stay empty. An unknown action or type falls back to
         /// Upload or Photo.
@@ -73,10 +73,8 @@ namespace SymeMex
 
             if (pieces.Length >= 3)
             {
-                if (!Enum.TryParse<MediaClickOptions>(pieces[0], true, out action))
-                {
-                    action = MediaClickOptions.Upload;
-                }
+                // The action is the StringValue text of the option (fileupload, filedelete, signaturesave).
+                action = Array.Find((MediaClickOptions[])Enum.GetValues(typeof(MediaClickOptions)), o => o.GetStringValue() == pieces[0]);
                 if (!Enum.TryParse<UploadType>(pieces[1], true, out type))
                 {
                     type = UploadType.Photo;

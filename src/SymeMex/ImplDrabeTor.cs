@@ -4,8 +4,7 @@ using System.Text;
 using System.Collections;
 using System.Threading;
 
-using SnapObjects.Data;
-using SymeMex.WebServices;
+using Microsoft.Extensions.Logging;
 
 namespace SymeMex
 {

@@ -49,6 +49,7 @@ namespace SymeMex
         public int TimeoutMessageTime { get; set; } = 10;
         public string TimeoutMessage { get; set; } = string.Empty;
         public string Url { get; set; } = string.Empty;
+        public string SupportUrl { get; set; } = SolvaTix.Constants.SupportURL;
         public int StatisticsDays { get; set; } = 14;
         public bool StatsDoDelete { get; set; } = false;
         public bool EnableBiometrics { get; set; } = false;

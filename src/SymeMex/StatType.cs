@@ -7,6 +7,7 @@ namespace SymeMex
     public enum StatType
     {
         Completed = 67,
-        Uploaded = 85
+        Uploaded = 85,
+        Partial = 80
     }
 }

@@ -183,12 +183,12 @@ namespace SymeMex
 
                         // This key and HIDESUBMITMESSAGE both write SubmitMessageType. Whichever
                         // is enumerated later decides, and a non-"YES" value on either resets it
-                        // to DefaultSMA.
+                        // to eDefault.
                         case "DIFFERENTSUBMITMESSAGE":
-                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.DifferentMessage : SubmitMessage.DefaultSMA;
+                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.eCustom : SubmitMessage.eDefault;
                             break;
                         case "HIDESUBMITMESSAGE":
-                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.Hide : SubmitMessage.DefaultSMA;
+                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.eNone : SubmitMessage.eDefault;
                             break;
                         case "SUBMITMESSAGE":
                             Settings.Instance.SubmitMessage = keyitem.Value;

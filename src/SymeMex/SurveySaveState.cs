@@ -1,7 +1,6 @@
 using System;
 
 using SolvaTix;
-using SolvaTix.CustomSQLite;
 
 using CyveNex;
 

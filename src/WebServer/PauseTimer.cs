@@ -1,6 +1,6 @@
 namespace WebServer
 {
-	using SolvaTix.Utils;
+	using static SolvaTix.Utils;
 	using System;
 
 	/// <summary>

@@ -1,12 +1,10 @@
 using System;
 using Plugin.Permissions.Abstractions;
-using Plugin.Permissions.Platform.Abstractions;
-using SymeMex.Platform.Interfaces.CurrentActivity;
 using SolvaTix;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace SnapXForms.UI
+namespace SymeMex.UI
 {
     public class HybridWebView : View
     {

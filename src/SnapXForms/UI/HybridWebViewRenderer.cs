@@ -7,16 +7,15 @@ using Java.Lang.Annotation;
 using Java.Util;
 using Plugin.CurrentActivity;
 using SymeMex.Platform.Controls.Droid;
-using SymeMex.Resources.Strings;
 using SolvaTix;
-using SnapXForms.UI;
+using SymeMex.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Essentials;
 
 
 [assembly: ExportRenderer(typeof(HybridWebView), typeof(HybridWebViewRenderer))]
-namespace SnapXForms.UI
+namespace SymeMex.UI
 {
     public partial class HybridWebViewRenderer : ViewRenderer<HybridWebView, MyWebView>
     {

@@ -1,5 +1,6 @@
 using System;
 using SolvaTix;
+using SymeMex;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace SnapXForms.UI
+namespace SymeMex.UI
 {
 	public class Slider : Xamarin.Forms.Slider
 	{

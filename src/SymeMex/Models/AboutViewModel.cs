@@ -1,5 +1,4 @@
 using System;
-using SnapspshotShared.Services;
 
 namespace SymeMex.Models
 {

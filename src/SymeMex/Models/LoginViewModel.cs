@@ -2,7 +2,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using SymeMex.Localisation;
 using SymeMex.Operations.Commands;
-using SymeMex.Operations.Events;
 using SymeMex.Operations.Services;
 using System;
 using System.Threading;

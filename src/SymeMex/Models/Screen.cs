@@ -21,6 +21,8 @@ namespace SymeMex.Models
         SupportUpload,
         ManagePartials,
         LocationDialog,
+        OpenSurveysAfterSync,
+        DemoMode,
         Self
     }
 }

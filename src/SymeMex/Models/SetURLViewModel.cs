@@ -4,7 +4,6 @@ using SymeMex.Localisation;
 using SymeMex.UI;
 using SymeMex.Operations.Services;
 using System.Linq;
-using SnapspshotShared.Services;
 
 namespace SymeMex.Models
 {

@@ -1,5 +1,4 @@
 using SymeMex.Localisation;
-using SymeMex.Services.Interfaces;
 using CyveNex;
 using SolvaTix;
 using System;
@@ -545,9 +544,8 @@ namespace SymeMex.Models
 
         public bool SaveSecuritySettings()
         {
-            // Only updates the in-memory setting. It is persisted by the next Settings.Save call
-            // elsewhere.
             Settings.Instance.EnableAppTimeout = EnableAppTimeout;
+            Settings.Instance.Save();
             return true;
         }
         #endregion Methods

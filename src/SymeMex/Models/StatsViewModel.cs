@@ -124,6 +124,7 @@ namespace SymeMex.Models
             {
                 DeleteDaysChanged = true;
                 Settings.Instance.StatsDoDelete = value;
+                Settings.Instance.Save();
                 RaisePropertyChanged("DoDeleteAfter");
                 Load();
             }
@@ -136,6 +137,7 @@ namespace SymeMex.Models
             {
                 DeleteDaysChanged = true;
                 Settings.Instance.StatisticsDays = value;
+                Settings.Instance.Save();
                 RaisePropertyChanged("DeleteAfterDays");
                 Load();
             }

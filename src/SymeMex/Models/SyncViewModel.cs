@@ -1,5 +1,4 @@
 using SymeMex.Localisation;
-using SymeMex.Networking;
 using SymeMex.Operations.Commands;
 using SymeMex.Operations.Services;
 using CyveNex;

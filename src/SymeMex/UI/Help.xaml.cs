@@ -1,6 +1,5 @@
 using Plugin.Media.Abstractions;
 using Plugin.Permissions.Abstractions;
-using SymeMex.Platform.Interfaces;
 using SolvaTix;
 using SnapXForms.UI;
 using Xamarin.Essentials;

@@ -41,7 +41,7 @@ namespace SymeMex.UI
             return await ShowMessageWithButtonsAndFunctions(strMessage, "Yes", "No", okfunction, cancelfunction);
         }
 
-        public static async Task<bool> ShowMessageOKCancelAsync(string strMessage, Action okfunction, Action cancelfunction)
+        public static async Task<bool> ShowMessageOKCancelAsync(string strMessage, Action okfunction, Action cancelfunction = null)
         {
             return await ShowMessageWithButtonsAndFunctions(strMessage, "OK", "Cancel", okfunction, cancelfunction);
         }
@@ -51,7 +51,7 @@ namespace SymeMex.UI
             ShowMessageWithButtonsAndFunctions(strMessage, "", String.Empty, null, null).Result.ToString();
         }
 
-        public static void ShowMessageWithYesNo(string strMessage, Action okfunction, Action cancelfunction)
+        public static void ShowMessageWithYesNo(string strMessage, Action okfunction, Action cancelfunction = null)
         {
             ShowMessageWithButtonsAndFunctions(strMessage, "Yes", "No", okfunction, cancelfunction).Result.ToString();
         }

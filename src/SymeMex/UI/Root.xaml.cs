@@ -1,5 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using SymeMex.Services.Menu;
 using Xamarin.Forms;
 
 namespace SymeMex.UI

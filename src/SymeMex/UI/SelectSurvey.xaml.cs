@@ -182,7 +182,7 @@ namespace SymeMex.UI
             Locator.Survey.OpenSurvey(surveyname, foldername, surveyData, bLoadingAutoSave, Attachments, bLoadingSavedPartial, partialFileName);
 
             // The site-ID step is skipped on the WPF platform even when the survey asks for it.
-            if (Locator.Survey.RequiresSiteId && AppData.Platform != Platform.DeviceType.WPF)
+            if (Locator.Survey.RequiresSiteId && AppData.Platform != SymeMex.Platform.DeviceType.WPF)
             {
                 GoToScreen(Screen.SiteId);
             }

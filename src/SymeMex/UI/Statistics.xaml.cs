@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using SymeMex.Interface;
 using SymeMex.Models;
 
 using UsingResxLocalization;
@@ -13,6 +12,50 @@ namespace SymeMex.UI
 {
     public partial class StatsUI : Base
     {
+        private StackLayout barStatsControls;
+        private Image buttonSurveys;
+        private Switch buttonSummary;
+        private StackLayout buttonSaveStats;
+        private Switch DeleteStats;
+        private Entry txtDeleteDays;
+        private DataGrid StatisticsData;
+        private DataGridColumn colDate;
+        private DataGridColumn colSurvey;
+        private DataGridColumn colUser;
+        private DataGridColumn colType;
+        private StackLayout grdSummaryDates;
+        private Label textviewSummary1;
+        private DatePicker datePickerFrom;
+        private Label textviewSummary2;
+        private DatePicker datePickerTo;
+        private DataGrid SummaryData;
+        private DataGridColumn colSummarySurvey;
+        private DataGridColumn colSummaryUser;
+        private DataGridColumn colCompleted;
+        private DataGridColumn colUploaded;
+
+        public StatsUI()
+        {
+            InitializeComponent();
+            Locator.Stats.Load();
+            // The view model resets a reversed date itself; the pickers are put back in step here.
+            Locator.Stats.UpdateDateLimits = (s, e) =>
+            {
+                datePickerFrom.Date = Locator.Stats.DateFrom;
+                datePickerTo.Date = Locator.Stats.DateTo;
+            };
+        }
+
+        private void OnSurveyButtonClicked(object sender, EventArgs e)
+        {
+            PopScreen();
+        }
+
+        private void OnSaveButtonClicked(object sender, EventArgs e)
+        {
+            StatsExport.SaveStats();
+        }
+
         /// <summary>
         /// Builds the whole page in code.
         /// </summary>
@@ -71,14 +114,14 @@ namespace SymeMex.UI
                 img.WidthRequest = 15;
                 img.HeightRequest = 15;
 
-                img.SetBinding(Image.SourceProperty, nameof(Locator.Instance.ArrowIcon));
+                img.SetBinding(Image.SourceProperty, "ArrowIcon");
 
                 grid.Children.Add(img);
 
 
                 return grid;
             });
-            Resources.Add("GridLeftTemplate", leftTemplate);
+            Resources.Add("GridLeftTemplate", CreateCellTemplate());
 
             this.SetBinding(BindingContextProperty, new Binding { Source = FindStaticResource("Locator"), Path = "Stats" });
 
@@ -507,6 +550,79 @@ namespace SymeMex.UI
             if (Resources != null && Resources.TryGetValue(key, out object value))
                 return value;
             return Application.Current.Resources[key];
+        }
+
+        private void __InitComponentRuntime() 
+        {
+        		// LoadFromXaml must run first: FindByName only finds elements once the XAML has
+        		// built the name scope. A name missing from the XAML leaves its field null.
+        		global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::SymeMex.UI.StatsUI));
+					barStatsControls = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "barStatsControls");
+					buttonSurveys = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Image>(this, "buttonSurveys");
+					buttonSummary = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Switch>(this, "buttonSummary");
+					buttonSaveStats = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "buttonSaveStats");
+					DeleteStats = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Switch>(this, "DeleteStats");
+					txtDeleteDays = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>(this, "txtDeleteDays");
+					StatisticsData = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGrid>(this, "StatisticsData");
+					colDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colDate");
+					colSurvey = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colSurvey");
+					colUser = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colUser");
+					colType = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colType");
+					grdSummaryDates = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "grdSummaryDates");
+					textviewSummary1 = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "textviewSummary1");
+					datePickerFrom = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DatePicker>(this, "datePickerFrom");
+					textviewSummary2 = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "textviewSummary2");
+					datePickerTo = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DatePicker>(this, "datePickerTo");
+					SummaryData = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGrid>(this, "SummaryData");
+					colSummarySurvey = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colSummarySurvey");
+					colSummaryUser = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colSummaryUser");
+					colCompleted = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colCompleted");
+					colUploaded = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataGrid.DataGridColumn>(this, "colUploaded");
+        }
+
+        private DataTemplate CreateCellTemplate()
+        {
+            // The factory runs once per cell, so every cell gets its own Label and ContentView;
+            // sharing one instance across cells would not work.
+            return new DataTemplate(() =>
+            {
+                var label = new Label
+                {
+                    Margin = new Thickness(12d, 0d, 0d, 0d),
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Center,
+                    TextColor = FindColorResource("textColorDark"),
+                    FontSize = new OnIdiom<double> { Tablet = 18d, Phone = 12d }
+                };
+                // A Binding with no path binds to the whole BindingContext, so each cell shows the
+                // value the grid hands it, not a property of it.
+                label.SetBinding(Label.TextProperty, new Binding());
+
+                // The ContentView fills the cell while the label stays left-aligned and vertically
+                // centred inside it, 12 units in from the left edge.
+                return new ContentView
+                {
+                    HorizontalOptions = LayoutOptions.Fill,
+                    VerticalOptions = LayoutOptions.Fill,
+                    Content = label
+                };
+            });
+        }
+
+        private Color FindColorResource(string key)
+        {
+            object value;
+            // The page's own resources are searched before the application's, so a page-level
+            // "textColorDark" overrides an app-wide one. A key that exists but holds a non-Color
+            // value is skipped, not cast.
+            if (Resources != null && Resources.TryGetValue(key, out value) && value is Color)
+                return (Color)value;
+            if (Application.Current != null && Application.Current.Resources != null
+                && Application.Current.Resources.TryGetValue(key, out value) && value is Color)
+                return (Color)value;
+            // With no Color under the key at either level, Color.Default is returned, leaving the
+            // label at the platform's default text colour rather than throwing.
+            return Color.Default;
         }
 
     }

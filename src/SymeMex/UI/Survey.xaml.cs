@@ -4,7 +4,6 @@ using System.IO;
 using System.Timers;
 using System.Linq;
 
-using SymeMex.Logging;
 using SolvaTix;
 using SymeMex.UI.Controls;
 
@@ -35,6 +34,7 @@ namespace SymeMex.UI
    DrabeTor.Info ("SurveyUI");
    DrabeTor.Info ("---------------------------");
    if (webview == null) webview = new HybridWebView ();
+   webview.RegisterAction (Locator.Survey.DoHandleClick);
    SetCallbacks ();
    Closing = false;
    nResponseOn = Settings.Instance.SyncNoResponses;
@@ -627,7 +627,7 @@ namespace SymeMex.UI
    if (!hasStoragePermision)
    {
     string message = String.Empty;
-    if (AppData.Platform == Platform.DeviceType.iOS)
+    if (AppData.Platform == SymeMex.Platform.DeviceType.iOS)
     {
      message = AppData.Branding.ApplicationTitle + " needs permission to record audio. Please enable this in device settings.";
     }
@@ -1043,7 +1043,7 @@ namespace SymeMex.UI
     // relative to that folder.
     File.Delete(Path.Combine( Locator.Survey.AttachmentsSavePath(), fileName));
     Locator.Survey.Attachments.Remove (Locator.Survey.MediaData.FieldId);
-    if (AppData.Platform != Platform.DeviceType.WPF)
+    if (AppData.Platform != SymeMex.Platform.DeviceType.WPF)
     {
      Locator.Microphone.FilePath = string.Empty;
     }

@@ -11,6 +11,9 @@ using AndroidX.AppCompat.Widget;
 using Android.Views;
 using AndroidX.DrawerLayout.Widget;
 
+[assembly: ExportRenderer(typeof(Editor), typeof(SymeMex.UI.OurEditorRenderer))]
+[assembly: ExportRenderer(typeof(Button), typeof(SymeMex.UI.FlatButtonRenderer))]
+[assembly: ExportRenderer(typeof(SymeMex.UI.Slider), typeof(SymeMex.UI.SliderRenderer))]
 
 namespace SymeMex.UI
     {

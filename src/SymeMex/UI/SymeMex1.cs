@@ -21,6 +21,7 @@ using AndroidX.DrawerLayout.Widget;
 using Android.Views.Animations;
 using Animation = Android.Views.Animations.Animation;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(SymeMex.UI.SOINavigationRenderer))]
 namespace SymeMex.UI
     {
     /// <summary>
@@ -73,7 +74,7 @@ namespace SymeMex.UI
                 return;
                 }
 
-            var renderer = Platform.GetRenderer(masterDetailPage) as MasterDetailPageRenderer;
+            var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(masterDetailPage) as MasterDetailPageRenderer;
             if (renderer == null)
                 {
                 return;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using SymeMex.Global;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,17 +1,10 @@
 using Android.Util;
 using Microsoft.Extensions.DependencyInjection;
-using SymeMex.DependencyServices;
-using SymeMex.MarkUpExtension;
 using SymeMex.Models;
-using SymeMex.Pages;
-using SymeMex.Pages.PopUp;
-using SymeMex.Pages.Survey;
 using SymeMex.Platform;
 using SymeMex.Platform.Droid;
-using SymeMex.Sync.SnapCloud;
 using CyveNex;
-using SolvaTix.Constants;
-using SolvaTix.Utils;
+using static SolvaTix.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -49,6 +42,7 @@ namespace SymeMex.UI
             RegisterPlatformIoC();
 
             Resources = new ResourceDictionary();
+            Resources.MergedDictionaries.Add(new Styles());
 
             Resources.Add("InvertBoolConverter", new InvertBoolConverter());
             Resources.Add("Locator", new ViewModelLocator());
@@ -135,6 +129,7 @@ namespace SymeMex.UI
             TickCount = (System.Environment.TickCount / 1000);
             // Paused here and restarted in PowerUp only when the user is not sent back to log in.
             Locator.Survey.TryStopTimer();
+            Locator.Survey.SaveState();
             base.OnSleep();
         }
 

@@ -5,6 +5,7 @@ using SymeMex;
 using SymeMex.Localisation;
 using CyveNex;
 using SolvaTix;
+using SymeMex.Droid;
 
 namespace SymeMex.Operations.Services
 {

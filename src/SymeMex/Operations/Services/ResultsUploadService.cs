@@ -6,7 +6,7 @@ using System.Threading;
 
 using SymeMex.Localisation;
 using SymeMex.Operations.Enums;
-using SymeMex.Operations.Interfaces;
+using SymeMex.Droid;
 
 using CyveNex;
 using CyveNex.WebServices;

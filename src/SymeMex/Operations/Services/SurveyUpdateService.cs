@@ -8,7 +8,7 @@ using SymeMex.Localisation;
 using CyveNex;
 using CyveNex.WebServices;
 using SolvaTix;
-using CyveNex.WebServices.SMSurveyTransmission;
+using SymeMex.Droid;
 
 namespace SymeMex.Operations.Services
 {

@@ -8,8 +8,7 @@ using Java.Interop;
 using SymeMex.Localisation;
 using SymeMex.UI;
 using SolvaTix;
-using SolvaTix.IoC;
-using SolvaTix.Utils;
+using static SolvaTix.Utils;
 using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 

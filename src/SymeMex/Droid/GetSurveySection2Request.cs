@@ -1,0 +1,42 @@
+namespace SymeMex.Droid {
+
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetSurveySection2", WrapperNamespace="http://www.talvefen.com/", IsWrapped=true)]
+    public class GetSurveySection2Request {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=0)]
+        public string PDAuser;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=1)]
+        public string Username;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=2)]
+        public string Password;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=3)]
+        public string Folder;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=4)]
+        public string Version;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=5)]
+        public int Start;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.talvefen.com/", Order=6)]
+        public int Length;
+        
+        public GetSurveySection2Request() {
+        }
+        
+        public GetSurveySection2Request(string PDAuser, string Username, string Password, string Folder, string Version, int Start, int Length) {
+            this.PDAuser = PDAuser;
+            this.Username = Username;
+            this.Password = Password;
+            this.Folder = Folder;
+            this.Version = Version;
+            this.Start = Start;
+            this.Length = Length;
+        }
+    }
+}

@@ -1,0 +1,298 @@
+// Stand-in for Mono.Android's Android.Webkit: a WebView that keeps the page it was given (URL, HTML, base URL)
+// and the app's clients and script bridges, so the phone stand-in can show the page and act in it.
+//
+// Members the phone uses (all on WebView):
+//   Url, BaseUrl, Html         the page loaded last (LoadUrl: file:// pages are read from disk; LoadDataWithBaseURL)
+//   EvaluatedScripts           the scripts the app ran on the page (EvaluateJavascript), oldest first
+//   PageLoaded                 event raised after every load
+//   ResolveUrl(href)           a link's href made absolute against BaseUrl/Url
+//   FollowLink(href)           follow a link or a GET form's URL as the browser would: the app's
+//                              WebViewClient.ShouldOverrideUrlLoading decides; when it does not take it, the page loads
+//   JavascriptInterfaces       the bridge objects by the name the page uses (AddJavascriptInterface)
+//   CallJavascriptInterface(name, method, args)
+//                              page script calls name.method(args...): the bridge's [Export(method)] method
+//                              (or the method of that name) that has [JavascriptInterface]; string args are passed
+//                              as string or Java.Lang.String as the method wants; returns its result as text
+//   Touch()                    a finger on the page (OnTouchEvent)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Webkit
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class JavascriptInterfaceAttribute : Attribute { }
+
+    public interface IValueCallback
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
+
+    public interface IWebResourceRequest
+    {
+        Android.Net.Uri Url { get; }
+
+        string Method { get; }
+
+        bool IsForMainFrame { get; }
+
+        bool HasGesture { get; }
+    }
+
+    internal sealed class WebResourceRequest : IWebResourceRequest
+    {
+        internal WebResourceRequest(string url) { Url = Android.Net.Uri.Parse(url); }
+
+        public Android.Net.Uri Url { get; }
+
+        public string Method => "GET";
+
+        public bool IsForMainFrame => true;
+
+        public bool HasGesture => true;
+    }
+
+    public class ConsoleMessage : Java.Lang.Object
+    {
+        public ConsoleMessage(string message, string sourceId, int lineNumber)
+        {
+            Message = message;
+            SourceId = sourceId;
+            LineNumber = lineNumber;
+        }
+
+        public string Message { get; }
+
+        public string SourceId { get; }
+
+        public int LineNumber { get; }
+    }
+
+    public static class GeolocationPermissions
+    {
+        public interface ICallback
+        {
+            void Invoke(string origin, bool allow, bool retain);
+        }
+    }
+
+    public class WebViewClient : Java.Lang.Object
+    {
+        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request)
+        {
+            return ShouldOverrideUrlLoading(view, request.Url.ToString());
+        }
+
+        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+
+        public virtual void OnPageFinished(WebView view, string url) { }
+    }
+
+    public class WebChromeClient : Java.Lang.Object
+    {
+        public virtual bool OnConsoleMessage(ConsoleMessage consoleMessage) => false;
+
+        public virtual void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
+        {
+            callback.Invoke(origin, false, false);
+        }
+    }
+
+    /// <summary>The view's settings; kept as set.</summary>
+    public class WebSettings : Java.Lang.Object
+    {
+        public enum PluginState
+        {
+            On = 0,
+            OnDemand = 1,
+            Off = 2
+        }
+
+        public bool JavaScriptEnabled { get; set; }
+        public bool LoadsImagesAutomatically { get; set; } = true;
+        public string DefaultTextEncodingName { get; set; } = "UTF-8";
+        public bool UseWideViewPort { get; set; }
+        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
+        public bool DatabaseEnabled { get; set; }
+        public bool DomStorageEnabled { get; set; }
+        public bool BuiltInZoomControls { get; set; }
+        public bool DisplayZoomControls { get; set; } = true;
+        public bool GeolocationEnabled { get; private set; }
+        public string GeolocationDatabasePath { get; private set; }
+        public bool SupportZoom { get; private set; } = true;
+        public PluginState Plugins { get; private set; } = PluginState.Off;
+
+        public void SetGeolocationEnabled(bool flag) => GeolocationEnabled = flag;
+
+        public void SetGeolocationDatabasePath(string databasePath) => GeolocationDatabasePath = databasePath;
+
+        public void SetSupportZoom(bool support) => SupportZoom = support;
+
+        public void SetPluginState(PluginState state) => Plugins = state;
+    }
+
+    public class WebView : Android.Views.ViewGroup
+    {
+        private readonly Dictionary<string, Java.Lang.Object> bridges = new Dictionary<string, Java.Lang.Object>();
+
+        public WebView(Context context) : base(context) { }
+
+        public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public WebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+
+        protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public WebSettings Settings { get; } = new WebSettings();
+
+        public string Url { get; private set; }
+
+        public string BaseUrl { get; private set; }
+
+        public string Html { get; private set; }
+
+        public WebViewClient WebViewClient { get; private set; }
+
+        public WebChromeClient WebChromeClient { get; private set; }
+
+        public List<string> EvaluatedScripts { get; } = new List<string>();
+
+        public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => bridges;
+
+        public event EventHandler PageLoaded;
+
+        public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
+
+        public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
+
+        public void AddJavascriptInterface(Java.Lang.Object obj, string name) => bridges[name] = obj;
+
+        public void RemoveJavascriptInterface(string name) => bridges.Remove(name);
+
+        public void ClearHistory() { }
+
+        public void ClearFormData() { }
+
+        public void ClearCache(bool includeDiskFiles) { }
+
+        /// <summary>Loads a page by URL; a file:// page is read from the device's files.</summary>
+        public virtual void LoadUrl(string url)
+        {
+            string html = null;
+            if (url.StartsWith("file://", StringComparison.Ordinal))
+            {
+                string path = System.Uri.UnescapeDataString(url.Substring("file://".Length));
+                int cut = path.IndexOfAny(new[] { '?', '#' });
+                if (cut >= 0)
+                {
+                    path = path.Substring(0, cut);
+                }
+                html = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
+            }
+            Show(url, url, html);
+            loadedByUrl = true;
+        }
+
+        private bool loadedByUrl;
+
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
+        {
+            Show(string.IsNullOrEmpty(historyUrl) ? baseUrl : historyUrl, baseUrl, data);
+        }
+
+        public void LoadData(string data, string mimeType, string encoding) => Show(null, null, data);
+
+        public void Reload()
+        {
+            if (loadedByUrl)
+            {
+                LoadUrl(Url);
+            }
+            else
+            {
+                PageLoaded?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback)
+        {
+            EvaluatedScripts.Add(script);
+            resultCallback?.OnReceiveValue(new Java.Lang.String("null"));
+        }
+
+        private void Show(string url, string baseUrl, string html)
+        {
+            loadedByUrl = false;
+            Url = url;
+            BaseUrl = baseUrl;
+            Html = html;
+            WebViewClient?.OnPageFinished(this, url);
+            PageLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public string ResolveUrl(string href)
+        {
+            string basis = BaseUrl ?? Url;
+            if (basis != null && System.Uri.TryCreate(basis, UriKind.Absolute, out var baseUri)
+                && System.Uri.TryCreate(baseUri, href, out var full))
+            {
+                // Keep the query as written: the app splits the URL on '?' itself.
+                int q = href.IndexOf('?');
+                string target = full.GetLeftPart(UriPartial.Path);
+                return q >= 0 ? target + href.Substring(q) : target;
+            }
+            return href;
+        }
+
+        /// <summary>Follows a link (or a GET form's URL) as a tap would: the app's client may take it;
+        /// otherwise the page loads. Returns true when the app's client took it.</summary>
+        public bool FollowLink(string href)
+        {
+            string url = ResolveUrl(href);
+            if (WebViewClient != null && WebViewClient.ShouldOverrideUrlLoading(this, new WebResourceRequest(url)))
+            {
+                return true;
+            }
+            LoadUrl(url);
+            return false;
+        }
+
+        /// <summary>A finger on the page.</summary>
+        public bool Touch() => OnTouchEvent(new Android.Views.MotionEvent(0, 0));
+
+        /// <summary>Page script calls name.method(args) on a bridge object; the result comes back as text.</summary>
+        public string CallJavascriptInterface(string name, string method, params string[] args)
+        {
+            if (!bridges.TryGetValue(name, out var bridge))
+            {
+                throw new InvalidOperationException("No script bridge named " + name);
+            }
+            var target = bridge.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null)
+                .FirstOrDefault(m => (m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? m.Name) == method && m.GetParameters().Length == args.Length);
+            if (target == null)
+            {
+                throw new InvalidOperationException("No script method " + name + "." + method + " taking " + args.Length + " argument(s)");
+            }
+            var parameters = target.GetParameters();
+            var values = new object[args.Length];
+            for (int i = 0; i < args.Length; i++)
+            {
+                values[i] = parameters[i].ParameterType == typeof(Java.Lang.String) ? (args[i] == null ? null : new Java.Lang.String(args[i])) : (object)args[i];
+            }
+            try
+            {
+                return target.Invoke(bridge, values)?.ToString();
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Stand-in for Mono.Android's Android.Widget: the native controls the app's renderers touch (text boxes,
+// buttons, seek bars), holding their state for the phone stand-in.
+using System;
+using Android.Content;
+using Android.Util;
+
+namespace Android.Widget
+{
+    public class TextView : Android.Views.View
+    {
+        public TextView(Context context) : base(context) { }
+
+        public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public virtual string Text { get; set; }
+
+        public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
+
+        public bool AllCaps { get; private set; }
+
+        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { }
+
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { AllCapsDefault(); }
+
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { AllCapsDefault(); }
+
+        private void AllCapsDefault() => SetAllCaps(true);
+    }
+
+    public class ProgressBar : Android.Views.View
+    {
+        public ProgressBar(Context context) : base(context) { }
+
+        public int Max { get; set; } = 100;
+
+        public int Progress { get; set; }
+    }
+
+    /// <summary>A seek bar; the phone moves it with SetProgressFromUser, which raises the touch events.</summary>
+    public class SeekBar : ProgressBar
+    {
+        public SeekBar(Context context) : base(context) { }
+
+        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
+
+        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+
+        public void SetProgressFromUser(int progress)
+        {
+            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            Progress = progress;
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, true));
+            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+        }
+
+        public class StartTrackingTouchEventArgs : EventArgs
+        {
+            public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+
+            public SeekBar SeekBar { get; }
+        }
+
+        public class StopTrackingTouchEventArgs : EventArgs
+        {
+            public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+
+            public SeekBar SeekBar { get; }
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            {
+                SeekBar = seekBar;
+                Progress = progress;
+                FromUser = fromUser;
+            }
+
+            public SeekBar SeekBar { get; }
+
+            public int Progress { get; }
+
+            public bool FromUser { get; }
+        }
+    }
+}
