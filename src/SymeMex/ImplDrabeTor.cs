@@ -74,7 +74,7 @@ namespace SymeMex
                     // only one thread is started.
                     if (!this.running)
                     {
-                        Thread t = new Thread(LogThread);
+                        Thread t = new Thread(LogThread) { IsBackground = true };
                         t.Start(null);
                         this.running = true;
                     }

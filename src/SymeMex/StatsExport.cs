@@ -216,11 +216,9 @@ namespace SymeMex
 
                         strDebug = strTRColor;
                         strDebug += "<td align=\"center\">";
-                        // "hh" is the 12-hour clock and there is no AM/PM marker, so 14:05 and
-                        // 02:05 both appear as 02:05:00.
                         strDebug += ss.Date.ToString("dd/MM/yyyy");
                         strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.Date.ToString("hh:mm:ss");
+                        strDebug += ss.Date.ToString("HH:mm:ss");
                         strDebug += "</td><td align=\"center\">";
                         strDebug += ss.User;
                         strDebug += "</td><td align=\"center\">";

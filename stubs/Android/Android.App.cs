@@ -85,12 +85,6 @@ namespace Android.App
 
         public virtual void Finish() { IsFinishing = true; }
 
-        public void RequestPermissions(string[] permissions, int requestCode)
-        {
-            var results = new Android.Content.PM.Permission[permissions.Length];
-            OnRequestPermissionsResult(requestCode, permissions, results);
-        }
-
         public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
 
         public void PerformStart() => OnStart();
@@ -111,14 +105,9 @@ namespace Android.App
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string RoundIcon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
-        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
-        public Android.Views.SoftInput WindowSoftInputMode { get; set; }
     }
 }

@@ -50,23 +50,7 @@ namespace Android.Content
 
     public class ContextWrapper : Context { }
 
-    /// <summary>An intent; extras are kept by name.</summary>
-    public class Intent : Java.Lang.Object
-    {
-        private readonly Dictionary<string, object> extras = new Dictionary<string, object>();
-
-        public Intent() { }
-
-        public Intent(string action) { Action = action; }
-
-        public string Action { get; set; }
-
-        public Android.Net.Uri Data { get; set; }
-
-        public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
-
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
-    }
+    public class Intent : Java.Lang.Object { }
 }
 
 namespace Android.Content.PM
@@ -97,12 +81,6 @@ namespace Android.Content.PM
         Behind = 3,
         Sensor = 4,
         Nosensor = 5
-    }
-
-    [Flags]
-    public enum PackageInfoFlags
-    {
-        MetaData = 128
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -136,24 +114,11 @@ namespace Android.Content.PM
             };
         }
 
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, (int)flags);
-
         public bool HasSystemFeature(string name) => Features.Contains(name);
 
         public class NameNotFoundException : Exception
         {
             public NameNotFoundException(string name) : base(name) { }
         }
-    }
-}
-
-namespace Android.Content.PM
-{
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3
     }
 }

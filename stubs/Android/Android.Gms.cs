@@ -20,8 +20,6 @@ namespace Android.Gms.Common.Apis
 
         public int StatusCode { get; }
 
-        public bool IsSuccess => StatusCode == CommonStatusCodes.Success;
-
         public void StartResolutionForResult(Android.App.Activity activity, int requestCode)
         {
             Android.Gms.Location.LocationServices.LocationEnabled = true;
@@ -34,8 +32,6 @@ namespace Android.Gms.Common.Apis
         public bool IsConnected { get; private set; }
 
         public void Connect() => IsConnected = true;
-
-        public void Disconnect() => IsConnected = false;
 
         public class Builder : Java.Lang.Object
         {
@@ -54,7 +50,6 @@ namespace Android.Gms.Location
 
     public static class LocationSettingsStatusCodes
     {
-        public const int SettingsChangeUnavailable = 8502;
         public const int ResolutionRequired = CommonStatusCodes.ResolutionRequired;
     }
 
@@ -74,22 +69,15 @@ namespace Android.Gms.Location
 
     public class LocationRequest : Java.Lang.Object
     {
-        public const int PriorityHighAccuracy = 100;
         public const int PriorityBalancedPowerAccuracy = 102;
 
         public static LocationRequest Create() => new LocationRequest();
 
-        public int Priority { get; private set; }
+        public LocationRequest SetPriority(int priority) => this;
 
-        public long Interval { get; private set; }
+        public LocationRequest SetInterval(long millis) => this;
 
-        public long FastestInterval { get; private set; }
-
-        public LocationRequest SetPriority(int priority) { Priority = priority; return this; }
-
-        public LocationRequest SetInterval(long millis) { Interval = millis; return this; }
-
-        public LocationRequest SetFastestInterval(long millis) { FastestInterval = millis; return this; }
+        public LocationRequest SetFastestInterval(long millis) => this;
     }
 
     public class LocationSettingsRequest : Java.Lang.Object

@@ -44,8 +44,6 @@ namespace Android.Graphics
 
         public int Height => Native.Height;
 
-        public bool IsRecycled => Native == null;
-
         public enum CompressFormat
         {
             Jpeg,

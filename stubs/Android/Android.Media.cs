@@ -95,11 +95,6 @@ namespace Android.Media
             void OnError(MediaRecorder mr, MediaRecorderError what, int extra);
         }
 
-        public interface IOnInfoListener
-        {
-            void OnInfo(MediaRecorder mr, MediaRecorderInfo what, int extra);
-        }
-
         private readonly Stopwatch clock = new Stopwatch();
         private string outputFile;
         private int sampleRate = 8000;

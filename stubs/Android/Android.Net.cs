@@ -14,8 +14,6 @@ namespace Android.Net
 
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
 
-        public string Scheme => uriString.Contains(":") ? uriString.Substring(0, uriString.IndexOf(':')) : null;
-
         /// <summary>The path: for a file uri the file's path on the device.</summary>
         public string Path
         {
@@ -36,7 +34,6 @@ namespace Android.Net
     {
         public bool IsConnected => ConnectivityManager.Connected;
 
-        public bool IsConnectedOrConnecting => ConnectivityManager.Connected;
     }
 
     /// <summary>The device's network; Connected is set by the phone (default: connected).</summary>

@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android's Android.OS: the device's build fields, external storage under the device
 // data folder, and a battery/power state the phone sets (BatteryManager.Level/Charging, PowerManager.PowerSaveMode).
 using System;
-using System.Collections.Generic;
 
 namespace Android.OS
 {
@@ -40,24 +39,14 @@ namespace Android.OS
         }
     }
 
-    public sealed class Bundle : Java.Lang.Object
-    {
-        private readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
-        public void PutString(string key, string value) => values[key] = value;
-
-        public string GetString(string key) => values.TryGetValue(key, out var v) ? v : null;
-    }
+    public sealed class Bundle : Java.Lang.Object { }
 
     /// <summary>External storage: the folder "sdcard" inside the device data folder.</summary>
     public static class Environment
     {
         public const string MediaMounted = "mounted";
-        public const string MediaUnmounted = "unmounted";
 
         public static string DirectoryPictures => "Pictures";
-        public static string DirectoryDocuments => "Documents";
-        public static string DirectoryDcim => "DCIM";
 
         /// <summary>"mounted" unless the phone unmounts the card.</summary>
         public static string ExternalStorageState { get; set; } = MediaMounted;

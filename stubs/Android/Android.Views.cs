@@ -45,21 +45,6 @@ namespace Android.Views
         Secure = 8192
     }
 
-    [Flags]
-    public enum SoftInput
-    {
-        StateUnspecified = 0,
-        AdjustResize = 16,
-        AdjustPan = 32
-    }
-
-    public enum ViewStates
-    {
-        Visible = 0,
-        Invisible = 4,
-        Gone = 8
-    }
-
     /// <summary>The activity's window; keeps its flags.</summary>
     public class Window : Java.Lang.Object
     {
@@ -67,25 +52,16 @@ namespace Android.Views
 
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
 
-        public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-
         public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
 
         public View DecorView { get; } = new View(Android.App.Application.Context);
 
-        public SoftInput SoftInputMode { get; private set; }
-
-        public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
     }
 
     /// <summary>A touch event at a point of the view.</summary>
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(float x, float y) { RawX = x; RawY = y; }
-
-        public float RawX { get; }
-
-        public float RawY { get; }
+        public MotionEvent(float x, float y) { }
     }
 
     public sealed class WindowToken : Java.Lang.Object { }
@@ -106,19 +82,11 @@ namespace Android.Views
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
-        public ViewStates Visibility { get; set; }
-
-        public bool Enabled { get; set; } = true;
-
         public ScrollbarStyles ScrollBarStyle { get; set; }
 
         public bool ScrollbarFadingEnabled { get; set; }
 
         public LayerType LayerType { get; private set; }
-
-        public bool WillNotDraw { get; private set; } = true;
-
-        public bool IsAttachedToWindow { get; private set; }
 
         public WindowToken WindowToken { get; } = new WindowToken();
 
@@ -131,13 +99,12 @@ namespace Android.Views
 
         public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) => LayerType = layerType;
 
-        public void SetWillNotDraw(bool willNotDraw) => WillNotDraw = willNotDraw;
+        public void SetWillNotDraw(bool willNotDraw) { }
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {
-            clickListener?.OnClick(this);
             Click?.Invoke(this, EventArgs.Empty);
-            return clickListener != null || Click != null;
+            return Click != null;
         }
 
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
@@ -150,15 +117,10 @@ namespace Android.Views
 
         public event EventHandler Click;
 
-        private IOnClickListener clickListener;
-
-        public void SetOnClickListener(IOnClickListener listener) => clickListener = listener;
-
         public bool PerformClick()
         {
-            clickListener?.OnClick(this);
             Click?.Invoke(this, EventArgs.Empty);
-            return clickListener != null || Click != null;
+            return Click != null;
         }
 
         /// <summary>Lays the view out (the phone calls this); OnLayout learns whether the bounds changed.</summary>
@@ -169,19 +131,14 @@ namespace Android.Views
             OnLayout(changed, l, t, r, b);
         }
 
-        /// <summary>Draws the view onto a canvas of its bounds (the phone calls this).</summary>
-        public void Draw(Android.Graphics.Canvas canvas) => OnDraw(canvas);
-
         /// <summary>The view goes on screen / off screen (the phone calls these).</summary>
         public void DispatchAttachedToWindow()
         {
-            IsAttachedToWindow = true;
             OnAttachedToWindow();
         }
 
         public void DispatchDetachedFromWindow()
         {
-            IsAttachedToWindow = false;
             OnDetachedFromWindow();
         }
 
@@ -227,24 +184,11 @@ namespace Android.Views
             }
         }
 
-        public virtual void RemoveAllViews()
-        {
-            foreach (var child in children)
-            {
-                child.Parent = null;
-            }
-            children.Clear();
-        }
-
-        public bool DisallowInterceptTouchEvent { get; private set; }
-
-        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) => DisallowInterceptTouchEvent = disallowIntercept;
+        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int WrapContent = -2;
-            public const int FillParent = -1;
 
             public LayoutParams(int width, int height)
             {
@@ -300,6 +244,5 @@ namespace Android.Views.InputMethods
             return wasShown;
         }
 
-        public void ShowSoftInput(Android.Views.View view, int flags) => IsKeyboardShown = true;
     }
 }

@@ -121,18 +121,14 @@ namespace Android.Webkit
         public bool DomStorageEnabled { get; set; }
         public bool BuiltInZoomControls { get; set; }
         public bool DisplayZoomControls { get; set; } = true;
-        public bool GeolocationEnabled { get; private set; }
-        public string GeolocationDatabasePath { get; private set; }
-        public bool SupportZoom { get; private set; } = true;
-        public PluginState Plugins { get; private set; } = PluginState.Off;
 
-        public void SetGeolocationEnabled(bool flag) => GeolocationEnabled = flag;
+        public void SetGeolocationEnabled(bool flag) { }
 
-        public void SetGeolocationDatabasePath(string databasePath) => GeolocationDatabasePath = databasePath;
+        public void SetGeolocationDatabasePath(string databasePath) { }
 
-        public void SetSupportZoom(bool support) => SupportZoom = support;
+        public void SetSupportZoom(bool support) { }
 
-        public void SetPluginState(PluginState state) => Plugins = state;
+        public void SetPluginState(PluginState state) { }
     }
 
     public class WebView : Android.Views.ViewGroup

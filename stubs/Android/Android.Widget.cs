@@ -30,11 +30,9 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { AllCapsDefault(); }
+        public Button(Context context) : base(context) { }
 
-        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { AllCapsDefault(); }
-
-        private void AllCapsDefault() => SetAllCaps(true);
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class ProgressBar : Android.Views.View

@@ -40,12 +40,8 @@ namespace AndroidX.DrawerLayout.Widget
 
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public bool IsDrawerOpenState { get; private set; }
+        public bool IsDrawerOpen { get; private set; }
 
-        public void OpenDrawer(int gravity) => IsDrawerOpenState = true;
-
-        public void CloseDrawer(int gravity) => IsDrawerOpenState = false;
-
-        public bool IsDrawerOpen(int gravity) => IsDrawerOpenState;
+        public void OpenDrawer(int gravity) => IsDrawerOpen = true;
     }
 }

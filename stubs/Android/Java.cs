@@ -14,14 +14,14 @@ namespace Java.Lang
 
         public IntPtr Handle { get; private set; }
 
-        public bool IsDisposed { get; private set; }
+        private bool disposed;
 
         public void Dispose()
         {
-            if (!IsDisposed)
+            if (!disposed)
             {
                 Dispose(true);
-                IsDisposed = true;
+                disposed = true;
             }
             GC.SuppressFinalize(this);
         }
@@ -84,8 +84,6 @@ namespace Java.IO
         public string Name => System.IO.Path.GetFileName(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
-
-        public bool IsDirectory => System.IO.Directory.Exists(Path);
 
         public bool Mkdirs()
         {

@@ -31,6 +31,8 @@ namespace Phone
                 }
             }
             phone.Stop();
+            // The phone is switched off: the app's own threads (its log writer) end with it.
+            Environment.Exit(0);
             return 0;
         }
     }

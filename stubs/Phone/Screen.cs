@@ -146,15 +146,15 @@ namespace Phone
             }
         }
 
-        /// <summary>The text a view shows: its labels' and buttons' text, and the names of the visible images in it.</summary>
-        private static string TextOf(Element root)
+        /// <summary>The text a view shows: its labels' and buttons' text, and (in a row) the names of its visible images.</summary>
+        private static string TextOf(Element root, bool images = false)
         {
             var parts = new List<string>();
             foreach (var e in Tree(root))
             {
                 if (e is Label l && !string.IsNullOrWhiteSpace(l.Text)) parts.Add(l.Text.Trim());
                 else if (e is Button b && !string.IsNullOrWhiteSpace(b.Text)) parts.Add(b.Text.Trim());
-                else if (e is Image i && e != root && i.Source is FileImageSource file && !string.IsNullOrEmpty(file.File)) parts.Add("(" + System.IO.Path.GetFileNameWithoutExtension(file.File) + ")");
+                else if (images && e is Image i && i.Source is FileImageSource file && !string.IsNullOrEmpty(file.File)) parts.Add("(" + System.IO.Path.GetFileNameWithoutExtension(file.File) + ")");
             }
             return string.Join(" ", parts);
         }
@@ -203,9 +203,14 @@ namespace Phone
                     {
                         var cell = rows[i];
                         int index = i;
-                        string text = cell is ViewCell vc ? TextOf(vc.View) : cell is TextCell tc ? (tc.Text + " " + tc.Detail).Trim() : cell.ToString();
+                        string text = cell is ViewCell vc ? TextOf(vc.View, true) : cell is TextCell tc ? (tc.Text + " " + tc.Detail).Trim() : cell.ToString();
                         Add(new Item { Kind = "row", Text = text, Element = list, Tap = () => list.NotifyRowTapped(index, cell) });
                     }
+                    return;
+                case Xamarin.Forms.DataGrid.DataGrid grid:
+                    Add(new Item { Kind = "header", Name = NameOf(grid), Text = string.Join(" | ", grid.Columns.Select(c => c.Title)), Element = grid });
+                    foreach (var cells in grid.GetRows())
+                        Add(new Item { Kind = "row", Text = string.Join(" | ", cells), Element = grid });
                     return;
                 case SymeMex.UI.HybridWebView hybrid:
                     var control = (Platform.GetRenderer(hybrid) as SymeMex.UI.HybridWebViewRenderer)?.Control;
@@ -216,7 +221,7 @@ namespace Phone
                     return;
                 case Image image:
                     if (Tappable(image))
-                        Add(new Item { Kind = "button", Name = NameOf(image), Text = TextOf(image), Element = image, Tap = () => SendTaps(image) });
+                        Add(new Item { Kind = "button", Name = NameOf(image), Text = (image.Source as FileImageSource)?.File, Element = image, Tap = () => SendTaps(image) });
                     return;
                 case View view when Tappable(view):
                     Add(new Item { Kind = "button", Name = NameOf(view), Text = TextOf(view), Element = view, Tap = () => SendTaps(view) });

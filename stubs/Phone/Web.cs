@@ -27,7 +27,7 @@ namespace Phone
     /// <summary>A page as the phone shows it: lines in order, each a text line or a field.</summary>
     internal sealed class WebPage
     {
-        private static readonly Regex Token = new Regex(@"<!--.*?-->|<(/?)([a-zA-Z0-9]+)([^>]*)>|([^<]+)", RegexOptions.Singleline);
+        private static readonly Regex Token = new Regex(@"<!--.*?-->|<![^>]*>|<(/?)([a-zA-Z0-9]+)([^>]*)>|([^<]+)", RegexOptions.Singleline);
         private static readonly Regex Attribute = new Regex(@"([a-zA-Z_:\-]+)\s*(?:=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+)))?");
         private static readonly HashSet<string> Blocks = new HashSet<string> { "p", "br", "div", "h1", "h2", "h3", "h4", "h5", "h6", "li", "tr", "form", "table", "ul", "ol", "hr", "section", "header", "footer" };
 

@@ -10,6 +10,11 @@ namespace SymeMex.Tests
     /// </summary>
     public class ImageTests
     {
+        public ImageTests()
+        {
+            TestDevice.Reset();
+        }
+
         private static (int Width, int Height, string Mime) SizeOf(string path)
         {
             var options = new BitmapFactory.Options { InJustDecodeBounds = true };

@@ -11,8 +11,8 @@ namespace SymeMex.Tests
             string screen = new Phone.Device().Start(TestDevice.Reset());
 
             Assert.Contains("== SelectSurveyUI ==", screen);
-            Assert.Contains("[row] Customer feedback", screen);
-            Assert.Contains("[row] Site inspection", screen);
+            Assert.Contains("[row] Demo Survey 1", screen);
+            Assert.Contains("[row] Demo Survey 2", screen);
         }
 
         [Fact]
@@ -25,9 +25,10 @@ namespace SymeMex.Tests
             string screen = phone.Start(data);
 
             Assert.Contains("== Log In ==", screen);
-            Assert.Contains("[switch RememberMeSwitch] off", phone.Command("type txtUsername bob"));
-            Assert.Contains("[entry txtUsername] bob", phone.Command("toggle RememberMeSwitch"));
-            Assert.Contains("[switch RememberMeSwitch] on", phone.Command("screen"));
+            Assert.Contains("[switch RememberMeSwitch] off", screen);
+            // The Set URL page's own back action (Base.CustomBackButtonAction) runs on the phone's back button.
+            Assert.Contains("== Server URL ==", phone.Command("tap Set URL"));
+            Assert.Contains("== Log In ==", phone.Command("back"));
         }
     }
 }

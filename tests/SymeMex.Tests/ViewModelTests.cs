@@ -1,5 +1,7 @@
 using Android.OS;
+using SymeMex.Localisation;
 using SymeMex.Models;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace SymeMex.Tests
@@ -21,6 +23,53 @@ namespace SymeMex.Tests
             var reopened = new SetURLViewModel();
             reopened.Load();
             Assert.Equal((true, shown), (reopened.UseOwnServer, reopened.URL));
+        }
+
+        [Fact]
+        public void SetUrlPageRefusesAnAddressWithAnotherScheme()
+        {
+            var phone = new Phone.Device();
+            phone.Start(TestDevice.Reset());
+            try
+            {
+                phone.Command("tap buttonLogin");
+                phone.Command("tap Set URL");
+                phone.Command("toggle swUseOwnServer");
+                phone.Command("type txtUrl ftp://127.0.0.1");
+                phone.Command("tap OK");
+
+                Assert.Contains(Resources.SetURLInvalidURL, phone.Command("answer Yes"));
+                Assert.Equal(string.Empty, Settings.Instance.Url);
+            }
+            finally
+            {
+                phone.Stop();
+            }
+        }
+
+        [Fact]
+        public void SettingOutOfRangeIsRefusedWithItsMessage()
+        {
+            var phone = new Phone.Device();
+            phone.Start(TestDevice.Reset());
+            try
+            {
+                bool saved = true;
+                UiThread.Invoke(() =>
+                {
+                    SolvaTix.Utils.Locator.Settings.LoadDetails();
+                    SolvaTix.Utils.Locator.Settings.BatteryPercent = "101";
+                    saved = SolvaTix.Utils.Locator.Settings.SaveAllSettings();
+                });
+
+                Assert.False(saved);
+                Assert.Contains(string.Format(Resources.ValidateBetween, "Minimum battery level (%)", "10", "100"), phone.Command("screen"));
+                Assert.Equal(10, Settings.Instance.BatteryPercent);
+            }
+            finally
+            {
+                phone.Stop();
+            }
         }
 
         [Fact]

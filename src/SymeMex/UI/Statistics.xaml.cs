@@ -204,7 +204,7 @@ namespace SymeMex.UI
 
             Grid grdContents1 = new Grid();
             grdContents1.Margin = new Thickness(0);
-            grdContents1.BackgroundColor = (Color)Application.Current.Resources["ContentPageBackground"];
+            grdContents1.BackgroundColor = (OnIdiom<Color>)Application.Current.Resources["ContentPageBackground"];
             grdContents1.VerticalOptions = LayoutOptions.FillAndExpand;
 
 

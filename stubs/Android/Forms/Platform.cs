@@ -82,6 +82,7 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
         private static readonly List<VisualElement> rendered = new List<VisualElement>();
         private static readonly List<object> dialogs = new List<object>();
+        private static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public);
         private static List<Page> shownPages = new List<Page>();
         private static Context context;
         private static Application application;
@@ -242,6 +243,8 @@ namespace Xamarin.Forms.Platform.Android
             }
             foreach (var element in onScreen.OfType<VisualElement>())
             {
+                // As a real platform does once an element is rendered: a page then shows its pending alerts.
+                IsPlatformEnabled.SetValue(element, true);
                 if (!renderers.TryGetValue(element, out _) && RendererTypeFor(element.GetType()) is Type type)
                 {
                     CreateRenderer(element, type);

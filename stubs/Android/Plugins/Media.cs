@@ -63,8 +63,6 @@ namespace Plugin.Media.Abstractions
 
         public string AlbumPath { get; }
 
-        public Stream GetStream() => File.OpenRead(Path);
-
         public void Dispose() { }
     }
 

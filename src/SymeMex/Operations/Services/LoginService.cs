@@ -254,6 +254,7 @@ namespace SymeMex.Operations.Services
                     // The stored copy returned by AddOrUpdateUser becomes the logged-in user, not
                     // the object passed in.
                     UsersData.Instance.LoggedInUser = UsersData.Instance.AddOrUpdateUser(userToLogin);
+                    FolderHelper.SetupUserFolders();
                     DrabeTor.Info("Success");
                     SendReply((uint)ReplyCode.LoginSuccess, 0);
                     bResult = true;
@@ -276,9 +277,9 @@ namespace SymeMex.Operations.Services
                         // cached address would keep failing the same way.
                         if (urlToLogin != GetCachedUrl(userToLogin.Username))
                         {
-                            // The new address is saved to the stored user, but userToLogin.Url
-                            // keeps the old value for the retry.
+                            // The new address is saved to the stored user and used for the retry.
                             UsersData.Instance.SetUrl(userToLogin.Username, urlToLogin, true);
+                            userToLogin.Url = urlToLogin;
                             bAttemptReLogin = true;
                         }
                         else if (urlToLogin == GetCachedUrl(userToLogin.Username))
