@@ -68,7 +68,7 @@ namespace Phone
             {
                 if (dialog is AlertArguments alert)
                 {
-                    Add(new Item { Line = "-- alert " + alert.Title + " --" });
+                    Add(new Item { Line = "-- alert" + (string.IsNullOrEmpty(alert.Title) ? "" : " " + alert.Title) + " --" });
                     Add(new Item { Kind = "label", Text = alert.Message });
                     foreach (var b in new[] { alert.Accept, alert.Cancel }.Where(b => b != null))
                     {
@@ -77,7 +77,7 @@ namespace Phone
                 }
                 else if (dialog is ActionSheetArguments sheet)
                 {
-                    Add(new Item { Line = "-- action sheet " + sheet.Title + " --" });
+                    Add(new Item { Line = "-- action sheet" + (string.IsNullOrEmpty(sheet.Title) ? "" : " " + sheet.Title) + " --" });
                     foreach (var b in (sheet.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null))
                     {
                         Add(new Item { Kind = "answer", Text = b });
@@ -205,6 +205,9 @@ namespace Phone
                         int index = i;
                         string text = cell is ViewCell vc ? TextOf(vc.View, true) : cell is TextCell tc ? (tc.Text + " " + tc.Detail).Trim() : cell.ToString();
                         Add(new Item { Kind = "row", Text = text, Element = list, Tap = () => list.NotifyRowTapped(index, cell) });
+                        // Tappable labels and images in a row (e.g. Manage Partials' open, submit and delete) are tapped by text or file.
+                        foreach (var v in (cell is ViewCell inCell ? Tree(inCell.View) : Enumerable.Empty<Element>()).OfType<View>().Where(Tappable))
+                            Add(new Item { Kind = "button", Name = NameOf(v), Text = v is Image im ? (im.Source as FileImageSource)?.File : TextOf(v), Element = v, Tap = () => SendTaps(v) });
                     }
                     return;
                 case Xamarin.Forms.DataGrid.DataGrid grid:

@@ -142,6 +142,7 @@ namespace SymeMex.Tests
             Assert.Contains("[text] Troubleshooting", phone.Command("tap buttonHelp"));
             phone.Command("back");
             string screen = phone.Command("tap buttonAbout");
+            Assert.Fail(string.Join(",", Directory.GetFileSystemEntries(TestDevice.DataFolder, "*", SearchOption.AllDirectories)) + File.ReadAllText(Path.Combine(TestDevice.DataFolder, "SystemLog.txt")));
             Assert.Contains("[text] Version " + AppData.Version, screen);
             Assert.Contains("[text] © " + DateTime.Now.Year + " Talvefen", screen);
             Assert.Contains("[browser] " + AppData.Branding.PrivacyURL, phone.Command("link Privacy policy"));

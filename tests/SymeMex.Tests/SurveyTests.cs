@@ -38,9 +38,11 @@ namespace SymeMex.Tests
         /// <summary>Opens the survey, gives the site id and answers page one; returns the screen of page two.</summary>
         public static string ToPageTwo(Phone.Device phone)
         {
-            phone.Command("tap Site visit");
-            phone.Command("type txtSiteId S1");
-            phone.Command("tap OK");
+            if (phone.Command("tap Site visit").Contains("== Site ID =="))
+            {
+                phone.Command("type txtSiteId S1");
+                phone.Command("tap OK");
+            }
             phone.Command("fill q1 Ann");
             phone.Command("fill q2 Good");
             return phone.Command("submit");
@@ -98,7 +100,7 @@ namespace SymeMex.Tests
         [Fact]
         public void IdleSurveyShowsTheTimeoutDialogAndSubmitsWhatItHas()
         {
-            var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\ntimeout: 1\n"));
+            var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\ntimeout: 3\n"));
             SurveyPhone.ToPageTwo(phone);
 
             Assert.Contains("-- popup", phone.WaitFor("-- popup", 10));

@@ -37,7 +37,9 @@ namespace SymeMex.UI
             }
             // Set before GoToScreen so the survey screen can read where it was entered from.
             Locator.Survey.EnteringFrom = Models.Screen.SiteId;
-            GoToScreen(Models.Screen.Survey);
+            // Asked by a survey already open (a new response), the survey screen under this one goes on.
+            if (!(XFormsApp.NavigationPage.CurrentPage is SurveyUI))
+                GoToScreen(Models.Screen.Survey);
             // Pops this modal after navigating, so the survey is left showing.
             await Navigation.PopModalAsync ();
         }

@@ -109,6 +109,9 @@ namespace Xamarin.Forms.Platform.Android
         internal static void Attach(Context activity, Application app)
         {
             context = activity;
+            // A later app (the phone started again in one process) takes over the alerts of the earlier one.
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(application ?? new object(), Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(application ?? new object(), Page.ActionSheetSignalName);
             application = app;
             UiThread.Idle -= Refresh;
             UiThread.Idle += Refresh;

@@ -74,12 +74,13 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>Waits until the UI thread has had no work for a moment and no pool thread is busy
-        /// (background work that will come back to it), or the timeout passes. Returns whether it got idle.</summary>
+        /// <summary>Waits until for a moment the UI thread has had no work and no background work has run on the
+        /// thread pool (work that may come back to the UI thread), or the timeout passes. Returns whether it got idle.
+        /// A pool thread blocked in a long wait (an auto-sync timer) does not count as work.</summary>
         public static bool WaitIdle(TimeSpan timeout)
         {
             var until = clock.Elapsed + timeout;
-            int quietSince = -1;
+            long quietSince = -1, completed = -1;
             while (clock.Elapsed < until)
             {
                 bool idle;
@@ -87,23 +88,18 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     idle = foreground == 0 && clock.ElapsedMilliseconds - lastWork >= 50;
                 }
-                ThreadPool.GetAvailableThreads(out int available, out _);
-                ThreadPool.GetMaxThreads(out int max, out _);
-                int busy = max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-                if (idle && busy <= 0 && ThreadPool.PendingWorkItemCount == 0)
+                long done = ThreadPool.CompletedWorkItemCount;
+                if (idle && done == completed && ThreadPool.PendingWorkItemCount == 0)
                 {
-                    if (quietSince >= 0 && clock.ElapsedMilliseconds - quietSince >= 100)
+                    if (clock.ElapsedMilliseconds - quietSince >= 150)
                     {
                         return true;
-                    }
-                    if (quietSince < 0)
-                    {
-                        quietSince = (int)clock.ElapsedMilliseconds;
                     }
                 }
                 else
                 {
-                    quietSince = -1;
+                    quietSince = clock.ElapsedMilliseconds;
+                    completed = done;
                 }
                 Thread.Sleep(10);
             }

@@ -1,0 +1,85 @@
+using System.IO.Compression;
+using Android.Graphics;
+using CyveNex;
+using SolvaTix;
+using SymeMex.Operations.Services;
+using Xunit;
+using Path = System.IO.Path;
+
+namespace SymeMex.Tests
+{
+    public class AttachmentTests
+    {
+        private static string[] Attached(string pattern)
+        {
+            string folder = Path.Combine(SurveyPhone.Folder, "Attachments");
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern) : new string[0];
+        }
+
+        [Fact]
+        public void CameraPhotoIsResizedListedAndGoesIntoTheUploadZip()
+        {
+            var phone = SurveyPhone.Start();
+            SurveyPhone.ToPageTwo(phone);
+
+            Assert.Contains("Take A Photo", phone.Command("tap Add photo"));
+            phone.Command("answer Take A Photo");
+
+            string photo = Assert.Single(Attached("*.jpg"));
+            var size = new BitmapFactory.Options { InJustDecodeBounds = true };
+            BitmapFactory.DecodeFile(photo, size);
+            Assert.Equal((int)ImageSize.Small, Math.Max(size.OutWidth, size.OutHeight));
+
+            phone.Command("submit");
+            Assert.Contains("q4: [file]" + Path.GetFileName(photo) + "[/file]\r\n", SurveyPhone.Responses);
+            Assert.Equal(photo, File.ReadAllText(Path.Combine(SurveyPhone.Folder, "attachments.txt")).Trim());
+
+            ResultsUploadService.CopyOutResponse(UsersData.Instance.LoggedInUser, SurveyPhone.Folder, FolderHelper.ResponsesFolder);
+            string zip = Assert.Single(Directory.GetFiles(FolderHelper.ResponsesFolder, "*.zip"));
+            Assert.StartsWith("Site+visit.", Path.GetFileName(zip));
+            using (var archive = ZipFile.OpenRead(zip))
+            {
+                Assert.Contains(archive.Entries, e => e.Name == Path.GetFileName(photo));
+                Assert.Contains(archive.Entries, e => e.Name.EndsWith(".txt"));
+            }
+            phone.Stop();
+        }
+
+        [Fact]
+        public void SavedSignatureIsAttachedAndClearingItRemovesItsFile()
+        {
+            var phone = SurveyPhone.Start();
+            SurveyPhone.ToPageTwo(phone);
+
+            phone.Command("tap Save signature");
+            string signature = Assert.Single(Attached("Signature*.png"));
+            Assert.True(new FileInfo(signature).Length > 0);
+
+            phone.Command("tap Clear signature");
+            Assert.False(File.Exists(signature));
+            phone.Command("submit");
+            Assert.Contains("q5: \r\n", SurveyPhone.Responses);
+            phone.Stop();
+        }
+
+        [Fact]
+        public void RecordingOnTheMicrophonePageIsAttachedWithItsLength()
+        {
+            var phone = SurveyPhone.Start();
+            SurveyPhone.ToPageTwo(phone);
+
+            Assert.Contains("[button] Record", phone.Command("tap Record audio"));
+            phone.Command("tap buttonRecord");
+            phone.Command("wait 2");
+            string screen = phone.Command("tap buttonStop");
+            Assert.Contains(".m4a 00:02", screen);
+            Assert.Contains("Page 2 of 2", phone.Command("tap buttonUseFile"));
+            phone.Command("submit");
+
+            string recording = File.ReadAllText(Path.Combine(SurveyPhone.Folder, "attachments.txt")).Trim();
+            Assert.EndsWith(".m4a", recording);
+            Assert.Contains("q6: [file]" + Path.GetFileName(recording) + "[/file]\r\n", SurveyPhone.Responses);
+            phone.Stop();
+        }
+    }
+}
