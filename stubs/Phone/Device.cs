@@ -28,6 +28,14 @@ namespace Phone
         public string Start(string dataDir)
         {
             Android.App.Application.SetDataFolder(dataDir);
+            lock (Forms.OpenedUris)
+            {
+                shownUris = Forms.OpenedUris.Count;
+            }
+            lock (UiThread.Errors)
+            {
+                shownErrors = UiThread.Errors.Count;
+            }
             UiThread.Invoke(() =>
             {
                 activity = new SymeMex.Droid.MainActivity();

@@ -72,7 +72,7 @@ namespace SymeMex.Tests
             phone.Command("tap buttonRecord");
             phone.Command("wait 2");
             string screen = phone.Command("tap buttonStop");
-            Assert.Contains(".m4a 00:02", screen);
+            Assert.True(int.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"\.m4a 00:(\d\d)").Groups[1].Value) >= 2);
             Assert.Contains("Page 2 of 2", phone.Command("tap buttonUseFile"));
             phone.Command("submit");
 

@@ -12,7 +12,7 @@ namespace SymeMex.Tests
     {
         private readonly string serverData = TestDevice.DataFolder + "-server";
         private readonly WebApplication server;
-        private readonly Phone.Device phone = new Phone.Device();
+        private readonly Phone.Device phone = new Phone.Device { IdleTimeout = TimeSpan.FromSeconds(2) };
 
         public LoginTests()
         {
@@ -171,7 +171,7 @@ namespace SymeMex.Tests
             LogIn(phone, "secret");
             phone.Stop();
 
-            var next = new Phone.Device();
+            var next = new Phone.Device { IdleTimeout = TimeSpan.FromSeconds(2) };
             try
             {
                 Assert.Contains("[button buttonLogin] bob", next.Start(TestDevice.DataFolder));

@@ -5,9 +5,17 @@ using Xunit;
 namespace SymeMex.Tests
 {
     /// <summary>Statistics, Settings, Help and About, opened from the survey list of a logged-in user.</summary>
-    public class PagesTests
+    public sealed class PagesTests : IDisposable
     {
-        private static Phone.Device LoggedIn(params Statistic[] stats)
+        private Phone.Device phone = new Phone.Device();
+
+        public void Dispose()
+        {
+            phone.Command("answer " + Localisation.Resources.ButtonTextOk);
+            phone.Stop();
+        }
+
+        private void LoggedIn(params Statistic[] stats)
         {
             string data = TestDevice.Reset();
             var user = new User { Id = Guid.NewGuid(), Username = "bob", EncryptedPassword = "secret", Url = "http://127.0.0.1:9" };
@@ -22,9 +30,7 @@ namespace SymeMex.Tests
             list.AddRange(stats);
             StatsFile.Write(list);
             Utils.Locator.Stats.ShowSummary = false;
-            var phone = new Phone.Device();
             phone.Start(data);
-            return phone;
         }
 
         private static Statistic Stat(int daysAgo, string survey, string user, StatType type, int count)
@@ -42,7 +48,7 @@ namespace SymeMex.Tests
         [Fact]
         public void StatisticsListRecordsAndSummarisePerSurveyAndUserInTheDateRange()
         {
-            var phone = LoggedIn(ThreeRecords);
+            LoggedIn(ThreeRecords);
 
             string screen = phone.Command("tap buttonStats");
             Assert.Contains("[header StatisticsData] Date | Survey | User | Type", screen);
@@ -62,7 +68,7 @@ namespace SymeMex.Tests
         [Fact]
         public void StatisticsExportWritesTheRecordsToAnHtmlFileInDocuments()
         {
-            var phone = LoggedIn(ThreeRecords);
+            LoggedIn(ThreeRecords);
             phone.Command("tap buttonStats");
 
             string screen = phone.Command("tap buttonSaveStats");
@@ -78,7 +84,7 @@ namespace SymeMex.Tests
         [Fact]
         public void StatisticsDeleteAfterDaysIsSavedAndHidesOlderRecords()
         {
-            var phone = LoggedIn(ThreeRecords);
+            LoggedIn(ThreeRecords);
             phone.Command("tap buttonStats");
 
             phone.Command("toggle DeleteStats");
@@ -92,7 +98,7 @@ namespace SymeMex.Tests
         [Fact]
         public void SettingsOutOfRangeValueIsRefusedWithItsMessage()
         {
-            var phone = LoggedIn();
+            LoggedIn();
             phone.Command("tap buttonSettings");
             phone.Command("type txtSyncBattery 150");
 
@@ -105,7 +111,7 @@ namespace SymeMex.Tests
         [Fact]
         public void SettingsChangeIsSavedAndKeptAtTheNextStart()
         {
-            var phone = LoggedIn();
+            LoggedIn();
             phone.Command("tap buttonSettings");
             phone.Command("type txtSyncBattery 30");
             phone.Command("toggle swEnableAppTimeout");
@@ -113,7 +119,6 @@ namespace SymeMex.Tests
             phone.Command("type txtSubmitMessage Thanks, Bob!");
             Assert.Contains("== SelectSurveyUI ==", phone.Command("tap saveButton"));
             phone.Stop();
-
             phone = new Phone.Device();
             phone.Start(TestDevice.DataFolder);
             string screen = phone.Command("tap buttonSettings");
@@ -126,7 +131,7 @@ namespace SymeMex.Tests
         [Fact]
         public void CustomSubmitMessageMustNotBeBlank()
         {
-            var phone = LoggedIn();
+            LoggedIn();
             phone.Command("tap buttonSettings");
             phone.Command("tap Custom");
             phone.Command("type txtSubmitMessage  ");
@@ -137,12 +142,11 @@ namespace SymeMex.Tests
         [Fact]
         public void HelpAndAboutShowTheirPages()
         {
-            var phone = LoggedIn();
+            LoggedIn();
 
             Assert.Contains("[text] Troubleshooting", phone.Command("tap buttonHelp"));
             phone.Command("back");
             string screen = phone.Command("tap buttonAbout");
-            Assert.Fail(string.Join(",", Directory.GetFileSystemEntries(TestDevice.DataFolder, "*", SearchOption.AllDirectories)) + File.ReadAllText(Path.Combine(TestDevice.DataFolder, "SystemLog.txt")));
             Assert.Contains("[text] Version " + AppData.Version, screen);
             Assert.Contains("[text] © " + DateTime.Now.Year + " Talvefen", screen);
             Assert.Contains("[browser] " + AppData.Branding.PrivacyURL, phone.Command("link Privacy policy"));

@@ -82,7 +82,7 @@ namespace SymeMex.Tests
             Assert.Contains(Res.SubmitLogDialogWrongRefNumber, phone.Command("tap Upload"));
             phone.Command("answer " + Res.SubmitLogDialogOKButton);
 
-            server.StopAsync().Wait();
+            ((IDisposable)server).Dispose();
             phone.Command("type txtRefNumber 12345");
             Assert.Contains(Res.SubmitLogDialogNoConnection, phone.Command("tap Upload"));
             Assert.Contains("== " + Res.EnterRefNumberScreenTitle + " ==", phone.Command("answer " + Res.SubmitLogDialogOKButton));

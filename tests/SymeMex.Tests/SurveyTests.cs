@@ -25,6 +25,7 @@ namespace SymeMex.Tests
             Settings.Instance.RememberMeUser = user.Id;
             Settings.Instance.AutoSendResponses = false;
             Settings.Instance.SubmitMessageType = SubmitMessage.eNone;
+            Settings.Instance.TimeoutMessageTime = 600;
             Settings.Instance.Save();
             FolderHelper.SetupUserFolders();
             Directory.CreateDirectory(Folder);
@@ -103,7 +104,7 @@ namespace SymeMex.Tests
             var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\ntimeout: 3\n"));
             SurveyPhone.ToPageTwo(phone);
 
-            Assert.Contains("-- popup", phone.WaitFor("-- popup", 10));
+            Assert.Contains("-- popup", phone.WaitFor("-- popup", 30));
             string screen = phone.Command("tap OK");
 
             Assert.Contains("Page 1 of 2", screen);

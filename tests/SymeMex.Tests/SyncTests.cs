@@ -14,7 +14,7 @@ namespace SymeMex.Tests
     {
         private readonly string serverData = TestDevice.DataFolder + "-server";
         private readonly WebApplication server;
-        private readonly Phone.Device phone = new Phone.Device();
+        private readonly Phone.Device phone = new Phone.Device { IdleTimeout = TimeSpan.FromSeconds(2) };
 
         public SyncTests()
         {

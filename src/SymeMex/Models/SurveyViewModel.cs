@@ -149,6 +149,7 @@ namespace SymeMex.Models
         /// <summary>Starts a new interview and returns its first page (empty when there is no page to show).</summary>
         public string StartSurvey()
         {
+            Attachments = new AttachmentsDict<string, string>();
             SURVEY_RESULT result;
             int code = CallEngine(Interviewer.Engine.StartSurvey, Surveyfilename, string.Empty, string.Empty, out result);
             return Navigated(code, result);
@@ -225,8 +226,8 @@ namespace SymeMex.Models
                     {
                         Raise(() => SetupRecorder?.Invoke(this, new SetupRecorderEventArgs(AutoRecord)));
                     }
-                    // In kiosk mode the whole-survey recording waits until the interview leaves page one.
-                    else if (AutoRecord && Settings.Instance.KioskMode && CurrentPage == 2 && code == InterviewerCodes.ID_NAVIGATE_NEXT)
+                    // The whole-survey recording runs in every interview, in kiosk mode once it has left page one.
+                    else if (AutoRecord && (!Settings.Instance.KioskMode || !OnPageOne) && !Utils.Locator.Microphone.IsRecordingAudio)
                     {
                         Raise(() => StartRecording?.Invoke(this, EventArgs.Empty));
                     }
@@ -284,7 +285,6 @@ namespace SymeMex.Models
                 {
                     Utils.Locator.Partials.DeletePartialFile(Surveyfoldername, PartialSaveName);
                 }
-                Attachments = new AttachmentsDict<string, string>();
                 PartialSaveName = string.Empty;
                 HasPartial = false;
                 LoadingAutoSave = false;

@@ -142,14 +142,17 @@ namespace Xamarin.Forms
             {
                 Timer timer = null;
                 bool stopped = false;
-                timer = new Timer(_ => UiThread.PostPeriodic(() =>
+                using (ExecutionContext.SuppressFlow())
                 {
-                    if (!stopped && !callback())
+                    timer = new Timer(_ => UiThread.PostPeriodic(() =>
                     {
-                        stopped = true;
-                        timer.Dispose();
-                    }
-                }), null, interval, interval);
+                        if (!stopped && !callback())
+                        {
+                            stopped = true;
+                            timer.Dispose();
+                        }
+                    }), null, interval, interval);
+                }
             }
         }
 
@@ -160,7 +163,10 @@ namespace Xamarin.Forms
 
             protected override void EnableTimer()
             {
-                timer = new Timer(_ => UiThread.PostPeriodic(() => SendSignals()), null, 16, 16);
+                using (ExecutionContext.SuppressFlow())
+                {
+                    timer = new Timer(_ => UiThread.PostPeriodic(() => SendSignals()), null, 16, 16);
+                }
             }
 
             protected override void DisableTimer()

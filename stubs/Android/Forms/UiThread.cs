@@ -17,6 +17,8 @@ namespace Xamarin.Forms.Platform.Android
         private static Thread thread;
         private static int foreground;
         private static long lastWork;
+        private static long backgroundRuns;
+        private static readonly AsyncLocal<object> fromUiThread = new AsyncLocal<object>(OnContextChanged);
 
         /// <summary>Exceptions thrown by work on the UI thread (a real phone would crash); the phone shows them.</summary>
         public static List<Exception> Errors { get; } = new List<Exception>();
@@ -74,13 +76,13 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>Waits until for a moment the UI thread has had no work and no background work has run on the
-        /// thread pool (work that may come back to the UI thread), or the timeout passes. Returns whether it got idle.
-        /// A pool thread blocked in a long wait (an auto-sync timer) does not count as work.</summary>
+        /// <summary>Waits until for a moment the UI thread has had no work and no work it started in the background
+        /// has run, or the timeout passes. Returns whether it got idle. Background work is what carries the UI thread's
+        /// execution context (tasks, timers and threads started from it); a thread blocked in a long wait is quiet.</summary>
         public static bool WaitIdle(TimeSpan timeout)
         {
             var until = clock.Elapsed + timeout;
-            long quietSince = -1, completed = -1;
+            long quietSince = clock.ElapsedMilliseconds, seen = -1;
             while (clock.Elapsed < until)
             {
                 bool idle;
@@ -88,27 +90,34 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     idle = foreground == 0 && clock.ElapsedMilliseconds - lastWork >= 50;
                 }
-                long done = ThreadPool.CompletedWorkItemCount;
-                if (idle && done == completed && ThreadPool.PendingWorkItemCount == 0)
-                {
-                    if (clock.ElapsedMilliseconds - quietSince >= 150)
-                    {
-                        return true;
-                    }
-                }
-                else
+                long now = Interlocked.Read(ref backgroundRuns);
+                if (!idle || now != seen)
                 {
                     quietSince = clock.ElapsedMilliseconds;
-                    completed = done;
+                    seen = now;
+                }
+                else if (clock.ElapsedMilliseconds - quietSince >= 150)
+                {
+                    return true;
                 }
                 Thread.Sleep(10);
             }
             return false;
         }
 
+        /// <summary>Counts each time a thread starts running work that came from the UI thread.</summary>
+        private static void OnContextChanged(AsyncLocalValueChangedArgs<object> args)
+        {
+            if (args.ThreadContextChanged && args.CurrentValue != null)
+            {
+                Interlocked.Increment(ref backgroundRuns);
+            }
+        }
+
         private static void Loop()
         {
             SynchronizationContext.SetSynchronizationContext(new UiSynchronizationContext());
+            fromUiThread.Value = gate;
             // After work the platform refreshes the screen once the queue is empty; the refresh counts as
             // foreground work only when foreground work came before it.
             bool refresh = false, refreshForeground = false;
