@@ -48,7 +48,7 @@ namespace SymeMex.Tests
 
         private string Sync(string shows)
         {
-            LoginTests.WaitUntil(() => Utils.Locator.Sync.CanSync, 15);
+            phone.WaitFor("[button SyncButton] " + Res.ButtonTextSynchronise + "\n", 15);
             phone.Command("tap " + Res.ButtonTextSynchronise);
             return phone.WaitFor(shows, 20);
         }
@@ -69,7 +69,7 @@ namespace SymeMex.Tests
             AddSurvey("S1", "2", "Customer survey");
             string list = Path.Combine(serverData, "Users", "bob", "Surveys", "surveys.txt");
             File.WriteAllLines(list, File.ReadAllLines(list).Where(l => !l.StartsWith("S2|")));
-            screen = Sync("[row] Customer survey");
+            Sync("[row] Customer survey");
             LoginTests.WaitUntil(() => !phone.Command("screen").Contains("Big survey"), 15);
 
             Assert.Equal("2", FolderHelper.Version(Path.Combine(FolderHelper.SurveyFolder, "S1")));

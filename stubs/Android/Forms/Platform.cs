@@ -109,9 +109,16 @@ namespace Xamarin.Forms.Platform.Android
         internal static void Attach(Context activity, Application app)
         {
             context = activity;
-            // A later app (the phone started again in one process) takes over the alerts of the earlier one.
+            // A later app (the phone started again in one process) takes over the alerts of the earlier one;
+            // the earlier one's dialogs and popups go with it.
             MessagingCenter.Unsubscribe<Page, AlertArguments>(application ?? new object(), Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(application ?? new object(), Page.ActionSheetSignalName);
+            lock (dialogs)
+            {
+                dialogs.Clear();
+            }
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
+            shownPages = new List<Page>();
             application = app;
             UiThread.Idle -= Refresh;
             UiThread.Idle += Refresh;
