@@ -28,6 +28,9 @@ namespace Phone
         public WebView FormsWeb;
 
         public bool Matches(string what) => what == Name || what == Text || (Text != null && Text.Trim() == what);
+
+        /// <summary>A list row named by its text without the marks its images add, e.g. "(HasPartials)".</summary>
+        public bool MatchesRow(string what) => Kind == "row" && Text != null && System.Text.RegularExpressions.Regex.Replace(Text, @"\s*\([^)]*\)", "").Trim() == what;
     }
 
     internal sealed class Screen
