@@ -2,12 +2,17 @@
 // and the app's clients and script bridges, so the phone stand-in can show the page and act in it.
 //
 // Members the phone uses (all on WebView):
-//   Url, BaseUrl, Html         the page loaded last (LoadUrl: file:// pages are read from disk; LoadDataWithBaseURL)
-//   EvaluatedScripts           the scripts the app ran on the page (EvaluateJavascript), oldest first
+//   Url, BaseUrl, Html         the page loaded last (LoadUrl: file:// pages are read from disk; LoadDataWithBaseURL);
+//                              Html is the page as the app's scripts left it
+//   EvaluatedScripts           the scripts run on the page (EvaluateJavascript, LoadUrl("javascript:...")),
+//                              oldest first; they run on the page's DOM (AngleSharp, JavaScript by Jint), a click on
+//                              a form's submit button sends the form (FormGetUrl, FollowLink), an error is logged as
+//                              the console's and the script stops
 //   PageLoaded                 event raised after every load
 //   ResolveUrl(href)           a link's href made absolute against BaseUrl/Url
 //   FollowLink(href)           follow a link or a GET form's URL as the browser would: the app's
 //                              WebViewClient.ShouldOverrideUrlLoading decides; when it does not take it, the page loads
+//   FormGetUrl(action, fields) the URL a browser builds for a GET form sent by the clicked button
 //   JavascriptInterfaces       the bridge objects by the name the page uses (AddJavascriptInterface)
 //   CallJavascriptInterface(name, method, args)
 //                              page script calls name.method(args...): the bridge's [Export(method)] method
@@ -19,6 +24,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Android.Content;
+using AngleSharp;
+using AngleSharp.Dom;
+using AngleSharp.Html.Dom;
+using AngleSharp.Scripting;
 using Android.Runtime;
 using Android.Util;
 
@@ -178,6 +187,11 @@ namespace Android.Webkit
         /// <summary>Loads a page by URL; a file:// page is read from the device's files.</summary>
         public virtual void LoadUrl(string url)
         {
+            if (url.StartsWith("javascript:", StringComparison.Ordinal))
+            {
+                EvaluateJavascript(System.Uri.UnescapeDataString(url.Substring("javascript:".Length)), null);
+                return;
+            }
             string html = null;
             if (url.StartsWith("file://", StringComparison.Ordinal))
             {
@@ -214,14 +228,126 @@ namespace Android.Webkit
             }
         }
 
+        private static readonly JsScriptingService Scripting = new JsScriptingService();
+
+        private IDocument page;
+
+        /// <summary>Runs the script on the page; the callback gets its result as JSON.</summary>
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
             EvaluatedScripts.Add(script);
-            resultCallback?.OnReceiveValue(new Java.Lang.String("null"));
+            string result = "null";
+            if (page == null)
+            {
+                page = BrowsingContext.New(Configuration.Default.WithCss().With(Scripting))
+                    .OpenAsync(r => r.Content(Html ?? "").Address(BaseUrl ?? Url ?? "about:blank")).Result;
+                page.AddEventListener(EventNames.Click, (sender, ev) => Clicked(ev));
+            }
+            var document = page;
+            string before = Shown(document);
+            var engine = Scripting.GetOrCreateJint(document);
+            try
+            {
+                var value = engine.Evaluate(script);
+                var json = new Jint.Native.Json.JsonSerializer(engine).Serialize(value, Jint.Native.JsValue.Undefined, Jint.Native.JsValue.Undefined);
+                result = json is Jint.Native.JsString ? json.ToString() : "null";
+            }
+            catch (Exception ex)
+            {
+                var message = new ConsoleMessage("Uncaught " + ex.Message, Url, (ex as Jint.Runtime.JavaScriptException)?.Location.Start.Line ?? 0);
+                if (WebChromeClient?.OnConsoleMessage(message) != true)
+                {
+                    Console.Error.WriteLine("[ERROR:CONSOLE(" + message.LineNumber + ")] \"" + message.Message + "\", source: " + message.SourceId);
+                }
+            }
+            string after = Shown(document);
+            if (document == page && after != before)
+            {
+                Html = after;
+            }
+            resultCallback?.OnReceiveValue(new Java.Lang.String(result));
         }
+
+        /// <summary>The page's HTML with the inputs' current values and choices written into it, as the screen shows them.</summary>
+        private static string Shown(IDocument document)
+        {
+            foreach (var input in document.QuerySelectorAll("input").OfType<IHtmlInputElement>())
+            {
+                if (input.Type == "radio" || input.Type == "checkbox")
+                {
+                    if (input.IsChecked) input.SetAttribute("checked", ""); else input.RemoveAttribute("checked");
+                }
+                else if ((input.GetAttribute("value") ?? "") != input.Value)
+                {
+                    input.SetAttribute("value", input.Value);
+                }
+            }
+            foreach (var text in document.QuerySelectorAll("textarea").OfType<IHtmlTextAreaElement>().Where(t => t.TextContent != t.Value))
+            {
+                text.TextContent = text.Value;
+            }
+            foreach (var option in document.QuerySelectorAll("option").OfType<IHtmlOptionElement>())
+            {
+                if (option.IsSelected) option.SetAttribute("selected", ""); else option.RemoveAttribute("selected");
+            }
+            return document.ToHtml();
+        }
+
+        /// <summary>A click on a form's submit button sends the form as the browser would.</summary>
+        private void Clicked(AngleSharp.Dom.Events.Event ev)
+        {
+            var target = ev.OriginalTarget;
+            var form = (target as IHtmlInputElement)?.Form ?? (target as IHtmlButtonElement)?.Form;
+            string type = (target as IHtmlInputElement)?.Type ?? (target as IHtmlButtonElement)?.Type;
+            if (form == null || (type != "submit" && type != "image"))
+            {
+                return;
+            }
+            ev.Cancel();
+            var fields = form.Elements.Select(e => (
+                Type: (e as IHtmlInputElement)?.Type ?? (e as IHtmlButtonElement)?.Type ?? e.LocalName,
+                Name: e.GetAttribute("name"),
+                Value: e is IHtmlInputElement i ? (i.Type == "radio" || i.Type == "checkbox" ? i.GetAttribute("value") : i.Value)
+                    : e is IHtmlButtonElement b ? b.Value : e is IHtmlSelectElement s ? s.Value : (e as IHtmlTextAreaElement)?.Value,
+                Checked: (e as IHtmlInputElement)?.IsChecked ?? false,
+                Clicked: e == target));
+            FollowLink(FormGetUrl(form.GetAttribute("action"), fields));
+        }
+
+        /// <summary>The URL a browser goes to when a form is sent with GET: the action without its query, then its fields
+        /// in order (a checked radio or checkbox, a submit button only when it was clicked).</summary>
+        public static string FormGetUrl(string action, IEnumerable<(string Type, string Name, string Value, bool Checked, bool Clicked)> fields)
+        {
+            var pairs = new List<string>();
+            foreach (var f in fields.Where(f => !string.IsNullOrEmpty(f.Name)))
+            {
+                switch (f.Type)
+                {
+                    case "submit":
+                    case "button":
+                    case "reset":
+                        if (f.Clicked && f.Type == "submit") pairs.Add(Pair(f.Name, f.Value ?? ""));
+                        break;
+                    case "radio":
+                    case "checkbox":
+                        if (f.Checked) pairs.Add(Pair(f.Name, f.Value ?? "on"));
+                        break;
+                    default:
+                        pairs.Add(Pair(f.Name, f.Value ?? ""));
+                        break;
+                }
+            }
+            action = action ?? "";
+            int cut = action.IndexOfAny(new[] { '?', '#' });
+            if (cut >= 0) action = action.Substring(0, cut);
+            return action + "?" + string.Join("&", pairs);
+        }
+
+        private static string Pair(string name, string value) => System.Net.WebUtility.UrlEncode(name) + "=" + System.Net.WebUtility.UrlEncode(value);
 
         private void Show(string url, string baseUrl, string html)
         {
+            page = null;
             loadedByUrl = false;
             Url = url;
             BaseUrl = baseUrl;

@@ -179,7 +179,8 @@ namespace Phone
             {
                 case "tap":
                 {
-                    var item = items.FirstOrDefault(i => (i.Tap != null || i.Kind == "webbutton") && i.Matches(rest));
+                    var item = items.FirstOrDefault(i => (i.Tap != null || i.Kind == "webbutton") && i.Matches(rest))
+                        ?? items.FirstOrDefault(i => i.Tap != null && i.MatchesRow(rest));
                     if (item == null) return "nothing to tap named " + rest;
                     if (item.Element is VisualElement v && !v.IsEnabled) return rest + " is disabled";
                     if (item.Kind == "webbutton") return WebButton(item);
@@ -242,7 +243,12 @@ namespace Phone
                     if (name == null) return "no input named " + rest;
                     string value = rest.Substring(name.Length).Trim();
                     web.Web?.Touch();
-                    return web.Page.Fill(name, value) ? null : value + " is not a value of " + name;
+                    if (!web.Page.Fill(name, value)) return value + " is not a value of " + name;
+                    // What the user types goes into the page itself, where the page's and the app's scripts read it.
+                    web.Web?.EvaluateJavascript("(function(n, v) { var es = document.getElementsByName(n); for (var i = 0; i < es.length; i++) { var e = es[i]; " +
+                        "if (e.type == 'radio' || e.type == 'checkbox') { if (e.value == v) e.checked = true; } else if (e.type != 'submit' && e.type != 'button') e.value = v; } })(" +
+                        System.Text.Json.JsonSerializer.Serialize(name) + ", " + System.Text.Json.JsonSerializer.Serialize(value) + ")", null);
+                    return null;
                 }
                 case "submit":
                 {

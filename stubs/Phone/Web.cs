@@ -226,32 +226,8 @@ namespace Phone
         public string SubmitUrl(WebField submitter)
         {
             submitter = submitter ?? Fields.FirstOrDefault(f => f.Type == "submit");
-            var pairs = new List<string>();
-            foreach (var f in Fields.Where(f => !string.IsNullOrEmpty(f.Name)))
-            {
-                switch (f.Type)
-                {
-                    case "submit":
-                    case "button":
-                    case "reset":
-                        if (f == submitter && f.Type == "submit") pairs.Add(Pair(f.Name, f.Value ?? ""));
-                        break;
-                    case "radio":
-                    case "checkbox":
-                        if (f.Checked) pairs.Add(Pair(f.Name, f.Value ?? "on"));
-                        break;
-                    default:
-                        pairs.Add(Pair(f.Name, f.Value ?? ""));
-                        break;
-                }
-            }
-            string action = FormAction ?? "";
-            int cut = action.IndexOfAny(new[] { '?', '#' });
-            if (cut >= 0) action = action.Substring(0, cut);
-            return action + "?" + string.Join("&", pairs);
+            return Android.Webkit.WebView.FormGetUrl(FormAction, Fields.Select(f => (f.Type, f.Name, f.Value, f.Checked, f == submitter)));
         }
-
-        private static string Pair(string name, string value) => WebUtility.UrlEncode(name) + "=" + WebUtility.UrlEncode(value);
 
         /// <summary>Page script of an onclick "bridge.method(expr)": the bridge, the method and the argument it evaluates to.</summary>
         public (string Bridge, string Method, string Argument)? Script(WebField f)

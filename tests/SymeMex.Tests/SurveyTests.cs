@@ -114,6 +114,18 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void IdleSurveyWithAutoSubmitSubmitsItsPageByItself()
+        {
+            var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\nautosubmit: 2\n"));
+            SurveyPhone.ToPageTwo(phone);
+            phone.Command("fill q3 12");
+
+            Assert.Contains("Page 1 of 2", phone.WaitFor("Page 1 of 2", 30));
+            Assert.Contains("q1: Ann\r\nq2: Good\r\nq3: 12\r\n", SurveyPhone.Responses);
+            phone.Stop();
+        }
+
+        [Fact]
         public void SurveyLeftAsleepReopensWhereItWasOnTheNextStart()
         {
             var phone = SurveyPhone.Start();
