@@ -257,6 +257,9 @@ namespace SupportUploadShared
             data.AppendLine("SymeMex Version Number {" + Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionName + "} ");
             data.AppendLine("SymeMex Device ID {" + SolvaTix.DeviceId.Instance.GetDeviceId() + "} ");
             DrabeTor.Info(data.ToString());
+            // The log is written by its own thread; as in ImplDrabeTor.Close, give it time to write
+            // these lines before the logs are zipped.
+            Thread.Sleep(100);
         }
 
         /// <summary>
