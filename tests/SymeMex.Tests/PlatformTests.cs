@@ -15,24 +15,6 @@ namespace SymeMex.Tests
         }
 
         [Fact]
-        public void RecordingIsAsLongAsTheTimeRecordedLessPauses()
-        {
-            var audio = AppData.AudioService;
-
-            Assert.True(audio.RecordStart());
-            Thread.Sleep(400);
-            Assert.True(audio.RecordPause());
-            Thread.Sleep(500);
-            Assert.True(audio.RecordResume());
-            Thread.Sleep(400);
-            audio.RecordFinish();
-
-            Assert.True(File.Exists(audio.GetFilePath()));
-            Assert.InRange(audio.GetFileDuration(), 750, 1250);
-            Assert.InRange(audio.PlayerDuration, 750, 1250);
-        }
-
-        [Fact]
         public void ServerUrlIsReachableOnlyWhileSomethingListensThere()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -116,7 +116,7 @@ namespace SymeMex.Tests
         [Fact]
         public void IdleSurveyWithAutoSubmitSubmitsItsPageByItself()
         {
-            var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\nautosubmit: 2\n"));
+            var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("submitincomplete: yes\n", "submitincomplete: yes\nautosubmit: 5\n"));
             SurveyPhone.ToPageTwo(phone);
             phone.Command("fill q3 12");
 

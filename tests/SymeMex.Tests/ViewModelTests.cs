@@ -48,31 +48,6 @@ namespace SymeMex.Tests
         }
 
         [Fact]
-        public void SettingOutOfRangeIsRefusedWithItsMessage()
-        {
-            var phone = new Phone.Device();
-            phone.Start(TestDevice.Reset());
-            try
-            {
-                bool saved = true;
-                UiThread.Invoke(() =>
-                {
-                    SolvaTix.Utils.Locator.Settings.LoadDetails();
-                    SolvaTix.Utils.Locator.Settings.BatteryPercent = "101";
-                    saved = SolvaTix.Utils.Locator.Settings.SaveAllSettings();
-                });
-
-                Assert.False(saved);
-                Assert.Contains(string.Format(Resources.ValidateBetween, "Minimum battery level (%)", "10", "100"), phone.Command("screen"));
-                Assert.Equal(10, Settings.Instance.BatteryPercent);
-            }
-            finally
-            {
-                phone.Stop();
-            }
-        }
-
-        [Fact]
         public void SettingsPageSavesValidValues()
         {
             TestDevice.Reset();

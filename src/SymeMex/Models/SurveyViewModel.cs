@@ -18,9 +18,6 @@ namespace SymeMex.Models
     /// </summary>
     public class SurveyViewModel : BaseViewModel
     {
-        const string ResponsesFile = "responses.txt";
-        const string AttachmentsFile = "attachments.txt";
-
         private string _siteId = string.Empty;
 
         #region Events
@@ -317,7 +314,7 @@ namespace SymeMex.Models
                 }
                 END_SURVEY_RESULT end = Marshal.PtrToStructure<END_SURVEY_RESULT>(pEnd);
 
-                string responses = Path.Combine(folder, ResponsesFile);
+                string responses = Path.Combine(folder, Constants.RESPONSES_FILE);
                 if (!File.Exists(responses))
                 {
                     File.WriteAllText(responses, Guid.NewGuid().ToString());
@@ -327,7 +324,7 @@ namespace SymeMex.Models
                 List<string> attachedFiles = attachments.Values.Where(f => !string.IsNullOrWhiteSpace(f) && File.Exists(f)).ToList();
                 if (attachedFiles.Count > 0)
                 {
-                    File.AppendAllLines(Path.Combine(folder, AttachmentsFile), attachedFiles);
+                    File.AppendAllLines(Path.Combine(folder, Constants.ATTACHMENTS_FILE), attachedFiles);
                 }
 
                 List<CEmailAlert> alerts = new List<CEmailAlert>();

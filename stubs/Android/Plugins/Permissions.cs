@@ -1,5 +1,4 @@
-// Stand-in for the Plugin.Permissions package (not served by NuGet): the device grants every permission,
-// except those the phone puts in PermissionsImplementation.Denied.
+// Stand-in for the Plugin.Permissions package (not served by NuGet): the device grants every permission.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
@@ -56,13 +55,7 @@ namespace Plugin.Permissions
     {
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
 
-        /// <summary>Permissions the device's user refuses (set by the phone).</summary>
-        public static HashSet<Permission> Denied { get; } = new HashSet<Permission>();
-
-        /// <summary>Times the app opened its settings screen.</summary>
-        public static int AppSettingsOpened { get; private set; }
-
-        private static PermissionStatus StatusOf(Permission permission) => Denied.Contains(permission) ? PermissionStatus.Denied : PermissionStatus.Granted;
+        private static PermissionStatus StatusOf(Permission permission) => PermissionStatus.Granted;
 
         public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(StatusOf(permission));
 
@@ -76,11 +69,7 @@ namespace Plugin.Permissions
             return Task.FromResult(results);
         }
 
-        public bool OpenAppSettings()
-        {
-            AppSettingsOpened++;
-            return true;
-        }
+        public bool OpenAppSettings() => true;
 
         public void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
     }

@@ -36,12 +36,9 @@ namespace Rg.Plugins.Popup
 
 namespace Rg.Plugins.Popup.Animations
 {
-    /// <summary>The default popup animation (durations only; the stand-in shows popups at once).</summary>
+    /// <summary>The popup animation (the stand-in shows popups at once; the app only imports this namespace).</summary>
     public class ScaleAnimation
     {
-        public uint DurationIn { get; set; } = 200;
-
-        public uint DurationOut { get; set; } = 150;
     }
 }
 
@@ -49,8 +46,6 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
-        public Rg.Plugins.Popup.Animations.ScaleAnimation Animation { get; set; } = new Rg.Plugins.Popup.Animations.ScaleAnimation();
-
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
 
         public event EventHandler BackgroundClicked;
@@ -178,12 +173,8 @@ namespace Rg.Plugins.Popup.Services
 
 namespace Rg.Plugins.Popup.Extensions
 {
+    /// <summary>Navigation extensions for popups (the app only imports this namespace).</summary>
     public static class NavigationExtension
     {
-        public static Task PushPopupAsync(this INavigation sender, PopupPage page, bool animate = true) => PopupNavigation.Instance.PushAsync(page, animate);
-
-        public static Task PopPopupAsync(this INavigation sender, bool animate = true) => PopupNavigation.Instance.PopAsync(animate);
-
-        public static Task PopAllPopupAsync(this INavigation sender, bool animate = true) => PopupNavigation.Instance.PopAllAsync(animate);
     }
 }

@@ -3,7 +3,6 @@ using Android.Webkit;
 using Java.Interop;
 using Java.Lang;
 using SymeMex.UI;
-using SnapXForms.UI;
 
 namespace SymeMex.Platform.Controls.Droid
 {
