@@ -169,6 +169,10 @@ namespace SymeMex.Tests
             SetServer(phone, server);
             phone.Command("toggle RememberMeSwitch");
             LogIn(phone, "secret");
+            phone.Command("tap buttonLogin");
+            Assert.Contains("[switch RememberMeSwitch] off", phone.Command("answer Yes"));
+            phone.Command("toggle RememberMeSwitch");
+            LogIn(phone, "secret");
             phone.Stop();
 
             var next = new Phone.Device { IdleTimeout = TimeSpan.FromSeconds(2) };

@@ -50,6 +50,24 @@ namespace SymeMex.Tests
         }
 
         public static string Responses => File.ReadAllText(Path.Combine(Folder, "responses.txt"));
+
+        /// <summary>Turns the survey page's file timeouts off, so the Settings page's minutes apply on the next page.</summary>
+        public static void UseSettingsPageMinutes()
+        {
+            Settings.Instance.UseSurveySettings = false;
+            Settings.Instance.UseIdleTimeout = true;
+            Settings.Instance.IdleTimeout = 1;
+            Settings.Instance.AutoSubmitLast = true;
+            Settings.Instance.AutoSubmitTime = 1;
+        }
+
+        /// <summary>Moves the survey page's idle start a minute back, as if it had been left a minute ago.</summary>
+        public static void IdleAMinute()
+        {
+            var survey = SymeMex.UI.XFormsApp.NavigationPage.Navigation.NavigationStack.Last();
+            var web = (SymeMex.UI.HybridWebView)survey.FindByName("webview");
+            web.StartTime = web.StartTime.AddSeconds(-61);
+        }
     }
 
     public class SurveyTests
@@ -110,6 +128,13 @@ namespace SymeMex.Tests
             Assert.Contains("Page 1 of 2", screen);
             Assert.Contains("Status: incomplete\r\n", SurveyPhone.Responses);
             Assert.Contains("q1: Ann\r\n", SurveyPhone.Responses);
+
+            SurveyPhone.UseSettingsPageMinutes();
+            Settings.Instance.AutoSubmitLast = false;
+            SurveyPhone.ToPageTwo(phone);
+            Assert.DoesNotContain("-- popup", phone.WaitFor("-- popup", 5));
+            SurveyPhone.IdleAMinute();
+            Assert.Contains("-- popup", phone.WaitFor("-- popup", 10));
             phone.Stop();
         }
 
@@ -122,6 +147,14 @@ namespace SymeMex.Tests
 
             Assert.Contains("Page 1 of 2", phone.WaitFor("Page 1 of 2", 30));
             Assert.Contains("q1: Ann\r\nq2: Good\r\nq3: 12\r\n", SurveyPhone.Responses);
+
+            SurveyPhone.UseSettingsPageMinutes();
+            SurveyPhone.ToPageTwo(phone);
+            phone.Command("fill q3 7");
+            Assert.DoesNotContain("Page 1 of 2", phone.WaitFor("Page 1 of 2", 5));
+            SurveyPhone.IdleAMinute();
+            Assert.Contains("Page 1 of 2", phone.WaitFor("Page 1 of 2", 10));
+            Assert.Contains("q3: 7\r\n", SurveyPhone.Responses);
             phone.Stop();
         }
 

@@ -78,8 +78,8 @@ namespace SymeMex.Models
                 {
                     // Any running sync is cancelled before the login page replaces the main page.
                     SolvaTix.Utils.Locator.Sync.CancelCommand.Execute(null);
-                    Xamarin.Forms.Application.Current.MainPage = XFormsApp.GetLoginPage();
                     SymeMex.Settings.Instance.RememberMe = false;
+                    Xamarin.Forms.Application.Current.MainPage = XFormsApp.GetLoginPage();
                     // A fresh random Guid matches no stored user, so RetrieveLogin cannot sign
                     // anyone back in, and RememberMe is off as well.
                     SymeMex.Settings.Instance.RememberMeUser = Guid.NewGuid();

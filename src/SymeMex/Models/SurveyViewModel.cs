@@ -238,7 +238,7 @@ namespace SymeMex.Models
         }
 
         /// <summary>
-        /// The survey's own timeouts when Settings.UseSurveySettings is set, else those of the settings page.
+        /// The survey's own timeouts (seconds) when Settings.UseSurveySettings is set, else those of the settings page (minutes).
         /// </summary>
         private void ReadSurveySettings(SURVEY_RESULT result)
         {
@@ -247,9 +247,9 @@ namespace SymeMex.Models
             CloseAfter = result.m_bCloseAfter != 0;
             AutoRecord = result.m_bAutoRecord != 0;
             bool own = Settings.Instance.UseSurveySettings;
-            TimeoutRunningSurvey = own ? result.m_ResetTimeout : (Settings.Instance.UseIdleTimeout ? Settings.Instance.IdleTimeout : 0);
+            TimeoutRunningSurvey = own ? result.m_ResetTimeout : (Settings.Instance.UseIdleTimeout ? Settings.Instance.IdleTimeout * 60 : 0);
             UseAutoSubmit = own ? result.m_AutoSubmit != 0 : Settings.Instance.AutoSubmitLast;
-            TimeoutAutoSubmitSurvey = own ? result.m_AutoSubmitTimeout : Settings.Instance.AutoSubmitTime;
+            TimeoutAutoSubmitSurvey = own ? result.m_AutoSubmitTimeout : Settings.Instance.AutoSubmitTime * 60;
             SubmitPartial = own ? result.m_SubmitIncomplete != 0 : Settings.Instance.SubmitPartial;
         }
 
