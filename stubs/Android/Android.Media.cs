@@ -258,8 +258,14 @@ namespace Android.Media
 
         private void End()
         {
-            if (!clock.IsRunning || CurrentPosition < duration)
+            if (!clock.IsRunning)
             {
+                return;
+            }
+            if (CurrentPosition < duration)
+            {
+                // The timer fired a little early: wait for the rest.
+                ScheduleEnd();
                 return;
             }
             clock.Stop();

@@ -147,6 +147,10 @@ namespace Phone
                 case "quit":
                     Stop();
                     return null;
+                case "offline":
+                case "online":
+                    Android.Net.ConnectivityManager.Connected = command == "online";
+                    return null;
                 case "sleep":
                     if (sleeping) return "the app is already in the background";
                     UiThread.Invoke(() => { activity.PerformPause(); activity.PerformStop(); });
