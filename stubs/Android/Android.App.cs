@@ -22,22 +22,15 @@ namespace Android.App
 
         public static string PackageNameValue { get; set; } = "com.talvefen.symemex";
 
-        public static string VersionName { get; set; } = "5.0";
+        public static string VersionName { get; } = "5.0";
 
-        public static int VersionCode { get; set; } = 50;
+        public static int VersionCode { get; } = 50;
 
         /// <summary>Called by the phone before MainActivity starts: the folder holding the app's files.</summary>
         public static void SetDataFolder(string folder)
         {
             dataFolder = System.IO.Path.GetFullPath(folder);
             System.IO.Directory.CreateDirectory(dataFolder);
-        }
-
-        /// <summary>Called by the phone: the version the installed package reports.</summary>
-        public static void SetVersion(string versionName, int versionCode)
-        {
-            VersionName = versionName;
-            VersionCode = versionCode;
         }
     }
 
@@ -62,8 +55,6 @@ namespace Android.App
         public Intent Intent { get; set; } = new Intent();
 
         public bool IsFinishing { get; private set; }
-
-        public override Context ApplicationContext => Application.Context;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 

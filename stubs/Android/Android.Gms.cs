@@ -29,9 +29,7 @@ namespace Android.Gms.Common.Apis
 
     public class GoogleApiClient : Java.Lang.Object
     {
-        public bool IsConnected { get; private set; }
-
-        public void Connect() => IsConnected = true;
+        public void Connect() { }
 
         public class Builder : Java.Lang.Object
         {

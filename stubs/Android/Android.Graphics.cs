@@ -133,6 +133,5 @@ namespace Android.Graphics
             }
         }
 
-        public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.Media. The recorder records by the clock: on Stop it writes a real
 // audio file (PCM WAV, silent, mono, at the sampling rate set) as long as the time spent recording. The player
 // and the metadata retriever read that file's duration back; the player plays by the clock and raises
-// Completion at the end. MediaScannerConnection.ScannedFiles lists the files the app handed to the media store.
+// Completion at the end.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -170,7 +170,7 @@ namespace Android.Media
         private int duration = -1;
         private Timer endTimer;
 
-        /// <summary>Raised when playback reaches the end (on the UI thread when there is one).</summary>
+        /// <summary>Raised on the UI thread when playback reaches the end.</summary>
         public event EventHandler Completion;
 
         public void SetDataSource(Android.Content.Context context, Android.Net.Uri uri) => SetDataSource(uri.Path);
@@ -271,15 +271,7 @@ namespace Android.Media
             clock.Stop();
             startPosition = duration;
             clock.Reset();
-            try
-            {
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Completion?.Invoke(this, EventArgs.Empty));
-            }
-            catch (InvalidOperationException)
-            {
-                // Xamarin.Forms is not started: no UI thread to go to.
-                Completion?.Invoke(this, EventArgs.Empty);
-            }
+            Xamarin.Forms.Platform.Android.UiThread.Post(() => Completion?.Invoke(this, EventArgs.Empty));
         }
     }
 
@@ -309,17 +301,10 @@ namespace Android.Media
             void OnScanCompleted(string path, Android.Net.Uri uri);
         }
 
-        /// <summary>Files handed to the media store, in order.</summary>
-        public static List<string> ScannedFiles { get; } = new List<string>();
-
         public static void ScanFile(Android.Content.Context context, string[] paths, string[] mimeTypes, IOnScanCompletedListener callback)
         {
             foreach (var path in paths)
             {
-                lock (ScannedFiles)
-                {
-                    ScannedFiles.Add(path);
-                }
                 callback?.OnScanCompleted(path, Android.Net.Uri.FromFile(new Java.IO.File(path)));
             }
         }

@@ -101,11 +101,7 @@ namespace Android.Views
 
         public void SetWillNotDraw(bool willNotDraw) { }
 
-        public virtual bool OnTouchEvent(MotionEvent e)
-        {
-            Click?.Invoke(this, EventArgs.Empty);
-            return Click != null;
-        }
+        public virtual bool OnTouchEvent(MotionEvent e) => PerformClick();
 
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
 
@@ -232,17 +228,9 @@ namespace Android.Views.InputMethods
         NotAlways = 2
     }
 
-    /// <summary>The soft keyboard: shown/hidden state only (the phone reads IsKeyboardShown).</summary>
+    /// <summary>The soft keyboard; the phone shows none, so there is none to hide.</summary>
     public class InputMethodManager : Java.Lang.Object
     {
-        public static bool IsKeyboardShown { get; set; }
-
-        public bool HideSoftInputFromWindow(Android.Views.WindowToken windowToken, HideSoftInputFlags flags)
-        {
-            bool wasShown = IsKeyboardShown;
-            IsKeyboardShown = false;
-            return wasShown;
-        }
-
+        public bool HideSoftInputFromWindow(Android.Views.WindowToken windowToken, HideSoftInputFlags flags) => false;
     }
 }

@@ -4,21 +4,19 @@
 // Members the phone uses (all on WebView):
 //   Url, BaseUrl, Html         the page loaded last (LoadUrl: file:// pages are read from disk; LoadDataWithBaseURL);
 //                              Html is the page as the app's scripts left it
-//   EvaluatedScripts           the scripts run on the page (EvaluateJavascript, LoadUrl("javascript:...")),
-//                              oldest first; they run on the page's DOM (AngleSharp, JavaScript by Jint), a click on
-//                              a form's submit button sends the form (FormGetUrl, FollowLink), an error is logged as
-//                              the console's and the script stops
-//   PageLoaded                 event raised after every load
 //   ResolveUrl(href)           a link's href made absolute against BaseUrl/Url
 //   FollowLink(href)           follow a link or a GET form's URL as the browser would: the app's
 //                              WebViewClient.ShouldOverrideUrlLoading decides; when it does not take it, the page loads
 //   FormGetUrl(action, fields) the URL a browser builds for a GET form sent by the clicked button
-//   JavascriptInterfaces       the bridge objects by the name the page uses (AddJavascriptInterface)
 //   CallJavascriptInterface(name, method, args)
 //                              page script calls name.method(args...): the bridge's [Export(method)] method
 //                              (or the method of that name) that has [JavascriptInterface]; string args are passed
 //                              as string or Java.Lang.String as the method wants; returns its result as text
 //   Touch()                    a finger on the page (OnTouchEvent)
+//
+// Scripts (EvaluateJavascript, LoadUrl("javascript:...")) run on the page's DOM (AngleSharp, JavaScript by Jint);
+// a click on a form's submit button sends the form (FormGetUrl, FollowLink); an error is logged as the console's
+// and the script stops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -164,12 +162,6 @@ namespace Android.Webkit
 
         public WebChromeClient WebChromeClient { get; private set; }
 
-        public List<string> EvaluatedScripts { get; } = new List<string>();
-
-        public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => bridges;
-
-        public event EventHandler PageLoaded;
-
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
 
         public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
@@ -192,19 +184,24 @@ namespace Android.Webkit
                 EvaluateJavascript(System.Uri.UnescapeDataString(url.Substring("javascript:".Length)), null);
                 return;
             }
-            string html = null;
-            if (url.StartsWith("file://", StringComparison.Ordinal))
-            {
-                string path = System.Uri.UnescapeDataString(url.Substring("file://".Length));
-                int cut = path.IndexOfAny(new[] { '?', '#' });
-                if (cut >= 0)
-                {
-                    path = path.Substring(0, cut);
-                }
-                html = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
-            }
-            Show(url, url, html);
+            Show(url, url, ReadFileUrl(url));
             loadedByUrl = true;
+        }
+
+        /// <summary>The text of a file:// page on the device; null for another URL or a missing file.</summary>
+        public static string ReadFileUrl(string url)
+        {
+            if (!url.StartsWith("file://", StringComparison.Ordinal))
+            {
+                return null;
+            }
+            string path = System.Uri.UnescapeDataString(url.Substring("file://".Length));
+            int cut = path.IndexOfAny(new[] { '?', '#' });
+            if (cut >= 0)
+            {
+                path = path.Substring(0, cut);
+            }
+            return System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
         }
 
         private bool loadedByUrl;
@@ -222,10 +219,6 @@ namespace Android.Webkit
             {
                 LoadUrl(Url);
             }
-            else
-            {
-                PageLoaded?.Invoke(this, EventArgs.Empty);
-            }
         }
 
         private static readonly JsScriptingService Scripting = new JsScriptingService();
@@ -235,7 +228,6 @@ namespace Android.Webkit
         /// <summary>Runs the script on the page; the callback gets its result as JSON.</summary>
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
-            EvaluatedScripts.Add(script);
             string result = "null";
             if (page == null)
             {
@@ -353,7 +345,6 @@ namespace Android.Webkit
             BaseUrl = baseUrl;
             Html = html;
             WebViewClient?.OnPageFinished(this, url);
-            PageLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public string ResolveUrl(string href)

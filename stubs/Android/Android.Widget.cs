@@ -16,9 +16,7 @@ namespace Android.Widget
 
         public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
 
-        public bool AllCaps { get; private set; }
-
-        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
+        public void SetAllCaps(bool allCaps) { }
     }
 
     public class EditText : TextView
@@ -44,7 +42,7 @@ namespace Android.Widget
         public int Progress { get; set; }
     }
 
-    /// <summary>A seek bar; the phone moves it with SetProgressFromUser, which raises the touch events.</summary>
+    /// <summary>A seek bar; the phone has no command to drag it, so its touch events are not raised.</summary>
     public class SeekBar : ProgressBar
     {
         public SeekBar(Context context) : base(context) { }
@@ -54,14 +52,6 @@ namespace Android.Widget
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-
-        public void SetProgressFromUser(int progress)
-        {
-            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
-            Progress = progress;
-            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, true));
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-        }
 
         public class StartTrackingTouchEventArgs : EventArgs
         {

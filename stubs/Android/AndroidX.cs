@@ -10,38 +10,28 @@ namespace AndroidX.AppCompat.App
 
 namespace AndroidX.AppCompat.Widget
 {
-    /// <summary>The toolbar; the phone presses its navigation button with PerformNavigationClick.</summary>
+    /// <summary>The toolbar; the phone has no navigation button to press, so its listener is not kept.</summary>
     public class Toolbar : Android.Views.ViewGroup
     {
-        private Android.Views.View.IOnClickListener navigationListener;
-
         public Toolbar(Context context) : base(context) { }
 
         public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public string Title { get; set; }
 
-        public void SetNavigationOnClickListener(Android.Views.View.IOnClickListener listener) => navigationListener = listener;
-
-        public bool PerformNavigationClick()
-        {
-            navigationListener?.OnClick(this);
-            return navigationListener != null;
-        }
+        public void SetNavigationOnClickListener(Android.Views.View.IOnClickListener listener) { }
     }
 }
 
 namespace AndroidX.DrawerLayout.Widget
 {
-    /// <summary>The side drawer layout; keeps whether the drawer is open.</summary>
+    /// <summary>The side drawer layout; the phone shows no drawer.</summary>
     public class DrawerLayout : Android.Views.ViewGroup
     {
         public DrawerLayout(Context context) : base(context) { }
 
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public bool IsDrawerOpen { get; private set; }
-
-        public void OpenDrawer(int gravity) => IsDrawerOpen = true;
+        public void OpenDrawer(int gravity) { }
     }
 }

@@ -75,28 +75,14 @@ namespace Java.IO
 
         public File(File dir, string name) : this(System.IO.Path.Combine(dir.Path, name)) { }
 
-        public File(string dir, string name) : this(System.IO.Path.Combine(dir, name)) { }
-
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-
-        public string Name => System.IO.Path.GetFileName(Path);
-
-        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         public bool Mkdirs()
         {
             System.IO.Directory.CreateDirectory(Path);
             return true;
-        }
-
-        public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
-            return false;
         }
 
         public override string ToString() => Path;

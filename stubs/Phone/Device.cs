@@ -50,10 +50,6 @@ namespace Phone
         public string Command(string line)
         {
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#"))
-            {
-                return Show();
-            }
             string error;
             try
             {

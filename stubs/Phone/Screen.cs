@@ -110,7 +110,7 @@ namespace Phone
         /// <summary>x:Name of the elements: the fields the XAML compiler generated in the app's pages and views.</summary>
         private void CollectNames(Element root)
         {
-            foreach (var element in Tree(root))
+            foreach (var element in Platform.Tree(root))
             {
                 for (var type = element.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                 {
@@ -121,18 +121,6 @@ namespace Phone
                             names[named] = field.Name;
                         }
                     }
-                }
-            }
-        }
-
-        private static IEnumerable<Element> Tree(Element element)
-        {
-            yield return element;
-            foreach (var child in Platform.VisibleChildren(element))
-            {
-                foreach (var e in Tree(child))
-                {
-                    yield return e;
                 }
             }
         }
@@ -153,7 +141,7 @@ namespace Phone
         private static string TextOf(Element root, bool images = false)
         {
             var parts = new List<string>();
-            foreach (var e in Tree(root))
+            foreach (var e in Platform.Tree(root))
             {
                 if (e is Label l && !string.IsNullOrWhiteSpace(l.Text)) parts.Add(l.Text.Trim());
                 else if (e is Button b && !string.IsNullOrWhiteSpace(b.Text)) parts.Add(b.Text.Trim());
@@ -209,7 +197,7 @@ namespace Phone
                         string text = cell is ViewCell vc ? TextOf(vc.View, true) : cell is TextCell tc ? (tc.Text + " " + tc.Detail).Trim() : cell.ToString();
                         Add(new Item { Kind = "row", Text = text, Element = list, Tap = () => list.NotifyRowTapped(index, cell) });
                         // Tappable labels and images in a row (e.g. Manage Partials' open, submit and delete) are tapped by text or file.
-                        foreach (var v in (cell is ViewCell inCell ? Tree(inCell.View) : Enumerable.Empty<Element>()).OfType<View>().Where(Tappable))
+                        foreach (var v in (cell is ViewCell inCell ? Platform.Tree(inCell.View) : Enumerable.Empty<Element>()).OfType<View>().Where(Tappable))
                             Add(new Item { Kind = "button", Name = NameOf(v), Text = v is Image im ? (im.Source as FileImageSource)?.File : TextOf(v), Element = v, Tap = () => SendTaps(v) });
                     }
                     return;
@@ -262,8 +250,7 @@ namespace Phone
                 case HtmlWebViewSource html:
                     return html.Html;
                 case UrlWebViewSource url when url.Url != null && url.Url.StartsWith("file://", StringComparison.Ordinal):
-                    string path = Uri.UnescapeDataString(url.Url.Substring("file://".Length).Split('?', '#')[0]);
-                    return System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
+                    return Android.Webkit.WebView.ReadFileUrl(url.Url);
                 case UrlWebViewSource url:
                     return "<p>" + url.Url + "</p>";
                 default:

@@ -12,7 +12,6 @@ namespace Phone
     /// <summary>A form input, button or link of a page.</summary>
     internal sealed class WebField
     {
-        public string Tag;
         public string Type;
         public string Name;
         public string Id;
@@ -49,7 +48,7 @@ namespace Phone
 
             void Flush()
             {
-                string line = Regex.Replace(text.ToString(), @"\s+", " ").Trim();
+                string line = Collapse(text.ToString());
                 if (line.Length > 0)
                 {
                     Lines.Add(line);
@@ -91,11 +90,11 @@ namespace Phone
                         if (!close && Attr("href") != null)
                         {
                             Flush();
-                            link = new WebField { Tag = "a", Href = Attr("href"), Label = "" };
+                            link = new WebField { Href = Attr("href"), Label = "" };
                         }
                         else if (close && link != null)
                         {
-                            link.Label = Regex.Replace(link.Label, @"\s+", " ").Trim();
+                            link.Label = Collapse(link.Label);
                             Lines.Add(link);
                             link = null;
                         }
@@ -108,7 +107,7 @@ namespace Phone
                         break;
                     case "input":
                         Flush();
-                        var input = new WebField { Tag = "input", Type = (Attr("type") ?? "text").ToLowerInvariant(), Name = Attr("name"), Id = Attr("id"), Value = Attr("value"), Checked = attrs.ContainsKey("checked"), OnClick = Attr("onclick") };
+                        var input = new WebField { Type = (Attr("type") ?? "text").ToLowerInvariant(), Name = Attr("name"), Id = Attr("id"), Value = Attr("value"), Checked = attrs.ContainsKey("checked"), OnClick = Attr("onclick") };
                         if (input.Type == "radio" || input.Type == "checkbox")
                         {
                             input.Label = input.Value ?? "on";
@@ -120,7 +119,7 @@ namespace Phone
                         if (!close)
                         {
                             Flush();
-                            var button = new WebField { Tag = "input", Type = (Attr("type") ?? "submit").ToLowerInvariant(), Name = Attr("name"), Id = Attr("id"), Value = Attr("value") ?? "", OnClick = Attr("onclick") };
+                            var button = new WebField { Type = (Attr("type") ?? "submit").ToLowerInvariant(), Name = Attr("name"), Id = Attr("id"), Value = Attr("value") ?? "", OnClick = Attr("onclick") };
                             Fields.Add(button);
                             Lines.Add(button);
                             link = button;
@@ -128,7 +127,7 @@ namespace Phone
                         }
                         else if (link != null)
                         {
-                            link.Label = Regex.Replace(link.Label, @"\s+", " ").Trim();
+                            link.Label = Collapse(link.Label);
                             link = null;
                         }
                         continue;
@@ -136,7 +135,7 @@ namespace Phone
                         if (!close)
                         {
                             Flush();
-                            select = new WebField { Tag = "select", Type = "select", Name = Attr("name"), Id = Attr("id") };
+                            select = new WebField { Type = "select", Name = Attr("name"), Id = Attr("id") };
                             Fields.Add(select);
                             Lines.Add(select);
                         }
@@ -157,7 +156,7 @@ namespace Phone
                         if (!close)
                         {
                             Flush();
-                            textarea = new WebField { Tag = "textarea", Type = "textarea", Name = Attr("name"), Id = Attr("id"), Value = "" };
+                            textarea = new WebField { Type = "textarea", Name = Attr("name"), Id = Attr("id"), Value = "" };
                             Fields.Add(textarea);
                             Lines.Add(textarea);
                         }
@@ -189,13 +188,15 @@ namespace Phone
                 case null: return "[link] " + f.Label;
                 case "submit":
                 case "button":
-                case "reset": return "[button] " + (string.IsNullOrEmpty(f.Label) ? f.Value : f.Label);
+                case "reset": return "[button] " + ButtonText(f);
                 case "radio":
                 case "checkbox": return "[" + f.Type + " " + f.Name + "] " + f.Label + (f.Checked ? " (checked)" : "");
                 case "select": return "[select " + f.Name + "] " + f.Value + "  {" + string.Join(", ", f.Options) + "}";
                 default: return "[input " + f.Name + "] " + f.Value;
             }
         }
+
+        private static string Collapse(string text) => Regex.Replace(text, @"\s+", " ").Trim();
 
         public static string ButtonText(WebField f) => string.IsNullOrEmpty(f.Label) ? f.Value : f.Label;
 

@@ -206,7 +206,8 @@ namespace Xamarin.Forms.Platform.Android
             return top != null && top.SendBackButtonPressed();
         }
 
-        private static IEnumerable<Element> Tree(Element element)
+        /// <summary>The element and all it shows, depth first.</summary>
+        public static IEnumerable<Element> Tree(Element element)
         {
             yield return element;
             foreach (var child in VisibleChildren(element))

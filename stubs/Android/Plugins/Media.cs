@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Media package (not served by NuGet). The camera writes a real JPEG (a generated
 // picture) to the app's external pictures folder under StoreCameraMediaOptions.Directory/Name; the gallery
-// picks the newest image in CrossMedia.GalleryFolder (default <data folder>/Pictures, set by the phone).
+// picks the newest image in CrossMedia.GalleryFolder (<data folder>/Pictures).
 using System;
 using System.IO;
 using System.Linq;
@@ -53,15 +53,12 @@ namespace Plugin.Media.Abstractions
 
     public sealed class MediaFile : IDisposable
     {
-        public MediaFile(string path, string albumPath = null)
+        public MediaFile(string path)
         {
             Path = path;
-            AlbumPath = albumPath;
         }
 
         public string Path { get; }
-
-        public string AlbumPath { get; }
 
         public void Dispose() { }
     }
@@ -88,14 +85,8 @@ namespace Plugin.Media
     {
         public static IMedia Current { get; } = new MediaImplementation();
 
-        private static string galleryFolder;
-
         /// <summary>The device's photo gallery folder.</summary>
-        public static string GalleryFolder
-        {
-            get { return galleryFolder ?? Path.Combine(Android.App.Application.DataFolder, "Pictures"); }
-            set { galleryFolder = value; }
-        }
+        public static string GalleryFolder => Path.Combine(Android.App.Application.DataFolder, "Pictures");
 
         /// <summary>Whether the device has a camera (set by the phone).</summary>
         public static bool CameraAvailable { get; set; } = true;
@@ -133,14 +124,12 @@ namespace Plugin.Media
             string path = Path.Combine(folder, name);
             WritePhoto(path, options?.DefaultCamera == CameraDevice.Front);
 
-            string albumPath = null;
             if (options != null && options.SaveToAlbum)
             {
                 Directory.CreateDirectory(CrossMedia.GalleryFolder);
-                albumPath = Path.Combine(CrossMedia.GalleryFolder, name);
-                File.Copy(path, albumPath, true);
+                File.Copy(path, Path.Combine(CrossMedia.GalleryFolder, name), true);
             }
-            return Task.FromResult(new MediaFile(path, albumPath));
+            return Task.FromResult(new MediaFile(path));
         }
 
         /// <summary>The newest image of the gallery, or null (the user cancelled) when it has none.</summary>
@@ -155,7 +144,7 @@ namespace Plugin.Media
                     .FirstOrDefault();
                 if (newest != null)
                 {
-                    picked = new MediaFile(newest.FullName, newest.FullName);
+                    picked = new MediaFile(newest.FullName);
                 }
             }
             return Task.FromResult(picked);

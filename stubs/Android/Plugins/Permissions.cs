@@ -55,16 +55,14 @@ namespace Plugin.Permissions
     {
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
 
-        private static PermissionStatus StatusOf(Permission permission) => PermissionStatus.Granted;
-
-        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(StatusOf(permission));
+        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(PermissionStatus.Granted);
 
         public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
             var results = new Dictionary<Permission, PermissionStatus>();
             foreach (var permission in permissions)
             {
-                results[permission] = StatusOf(permission);
+                results[permission] = PermissionStatus.Granted;
             }
             return Task.FromResult(results);
         }

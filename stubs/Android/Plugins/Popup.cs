@@ -1,6 +1,6 @@
 // Stand-in for the Rg.Plugins.Popup package (not served by NuGet): popup pages over the app. The popups on
-// screen are PopupNavigation.Instance.PopupStack (top last), which the phone prints; it taps the backdrop
-// with PopupPage.SendBackgroundClick and presses back with Popup.SendBackPressed.
+// screen are PopupNavigation.Instance.PopupStack (top last), which the phone prints; its back button goes
+// to Popup.SendBackPressed.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -46,10 +46,6 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
-        public bool CloseWhenBackgroundIsClicked { get; set; } = true;
-
-        public event EventHandler BackgroundClicked;
-
         protected virtual void OnAppearingAnimationBegin() { }
 
         protected virtual void OnAppearingAnimationEnd() { }
@@ -58,19 +54,9 @@ namespace Rg.Plugins.Popup.Pages
 
         protected virtual void OnDisappearingAnimationEnd() { }
 
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+        protected virtual bool OnBackgroundClicked() => true;
 
         protected override bool OnBackButtonPressed() => false;
-
-        /// <summary>A tap on the backdrop around the popup.</summary>
-        public void SendBackgroundClick()
-        {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
-            if (OnBackgroundClicked())
-            {
-                PopupNavigation.Instance.RemovePageAsync(this);
-            }
-        }
 
         internal void Show()
         {
