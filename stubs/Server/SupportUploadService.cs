@@ -24,7 +24,7 @@ public static class SupportUploadService
         app.MapPost("/SupportUpload.svc", async (HttpContext ctx) =>
         {
             XElement request = XDocument.Load(ctx.Request.Body).Root.Element(Soap + "Body").Elements().First();
-            string refNumber = (string)request.Element(Tns + "refNumber") ?? string.Empty;
+            string refNumber = ((string)request.Element(Tns + "refNumber") ?? string.Empty).Trim();
             XElement reply;
             lock (Gate)
             {
@@ -36,7 +36,7 @@ public static class SupportUploadService
                         break;
                     case "GetMissingParts":
                         int count = (int)request.Element(Tns + "SectionsCount");
-                        int[] missing = error == "RefNoValid" ? Enumerable.Range(1, count).Where(p => !File.Exists(PartFile(folder, refNumber, p))).ToArray() : new int[0];
+                        int[] missing = error == "RefNoValid" ? Parts.Missing(Path.Combine(folder, refNumber), count) : new int[0];
                         reply = Reply("GetMissingPartsResponse", new XElement(Tns + "GetMissingPartsResult", error == "RefNoValid"),
                             new XElement(Tns + "MissingSections", new XAttribute(XNamespace.Xmlns + "a", Arrays), missing.Select(p => new XElement(Arrays + "int", p))),
                             new XElement(Tns + "ErrorCode", error == "RefNoValid" ? "NoError" : error));
@@ -63,17 +63,12 @@ public static class SupportUploadService
     static string CheckRef(string folder, string refNumber)
     {
         string refFile = Path.Combine(folder, "RefNumbers.txt");
-        bool known = refNumber.Trim().Length > 0 && File.Exists(refFile) && File.ReadAllLines(refFile).Any(l => l.Trim() == refNumber.Trim());
+        bool known = refNumber.Length > 0 && File.Exists(refFile) && File.ReadAllLines(refFile).Any(l => l.Trim() == refNumber);
         if (!known)
         {
             return "RefNoInvalid";
         }
-        return File.Exists(Path.Combine(folder, refNumber.Trim() + ".zip")) ? "RefNoUsed" : "RefNoValid";
-    }
-
-    static string PartFile(string folder, string refNumber, int part)
-    {
-        return Path.Combine(folder, refNumber.Trim(), part + ".part");
+        return File.Exists(Path.Combine(folder, refNumber + ".zip")) ? "RefNoUsed" : "RefNoValid";
     }
 
     static string Upload(string folder, string refNumber, XElement request)
@@ -84,26 +79,13 @@ public static class SupportUploadService
         {
             return "FileUploadError";
         }
-        string partFile = PartFile(folder, refNumber, part);
+        string partFile = Parts.PartFile(Path.Combine(folder, refNumber), part);
         if (File.Exists(partFile))
         {
             return "IsDuplicate";
         }
         Directory.CreateDirectory(Path.GetDirectoryName(partFile));
         File.WriteAllBytes(partFile, Convert.FromBase64String((string)request.Element(Tns + "data") ?? string.Empty));
-        if (Enumerable.Range(1, parts).Any(p => !File.Exists(PartFile(folder, refNumber, p))))
-        {
-            return "PartialSuccess";
-        }
-        using (FileStream received = File.Create(Path.Combine(folder, refNumber.Trim() + ".zip")))
-        {
-            for (int p = 1; p <= parts; p++)
-            {
-                byte[] bytes = File.ReadAllBytes(PartFile(folder, refNumber, p));
-                received.Write(bytes, 0, bytes.Length);
-            }
-        }
-        Directory.Delete(Path.Combine(folder, refNumber.Trim()), true);
-        return "Success";
+        return Parts.Join(Path.Combine(folder, refNumber), parts, Path.Combine(folder, refNumber + ".zip")) ? "Success" : "PartialSuccess";
     }
 }

@@ -27,7 +27,7 @@ public static class SurveyServer
     static readonly object Gate = new object();
 
     // The reply codes of the app's REPLY_CODES.
-    const int SUCCESS = 0, UNKNOWNFAILURE = 1, LOGINFAILED = 2, SURVEYMISSING = 3, SURVEYZIPMISSING = 7, VERSIONWRONG = 8,
+    const int SUCCESS = 0, LOGINFAILED = 2, SURVEYMISSING = 3, SURVEYZIPMISSING = 7, VERSIONWRONG = 8,
         PASSWORDDECRYPTIONFAILED = 9, PARTIALSUCCESS = 10, USER_DISABLED = 12, USER_MOVED = 13;
 
     public static void MapSurveyServer(this IEndpointRouteBuilder app, string data)
@@ -106,7 +106,7 @@ public static class SurveyServer
                 if ((string)arg("Version") != survey.Version)
                     return Reply(operation, (result, VERSIONWRONG));
                 int start = Math.Min((int)arg("Start"), zip.Length);
-                return Reply(operation, (result, SUCCESS), ("bfile", zip.Skip(start).Take((int)arg("Length")).ToArray()));
+                return Reply(operation, (result, SUCCESS), ("bfile", zip[start..Math.Min(zip.Length, start + (int)arg("Length"))]));
             }
             case "GetCapabilities":
                 return Reply(operation, ("capabilities", new XElement(Tns + "ServerCapability", "EmailAlerts")), ("ErrorCode", SUCCESS));
@@ -115,7 +115,7 @@ public static class SurveyServer
                 string id = (string)arg("ResponseId");
                 int count = (int)arg("SectionsCount");
                 bool done = Directory.GetFiles(Path.Combine(data, "Users"), id + ".zip", SearchOption.AllDirectories).Length > 0;
-                int[] missing = done ? new int[0] : Enumerable.Range(1, count).Where(p => !File.Exists(PartFile(data, id, p))).ToArray();
+                int[] missing = done ? new int[0] : Parts.Missing(UploadFolder(data, id), count);
                 return Reply(operation, ("IntGetMissingResultSectionsResult", true), ("MissingSections", missing.Select(p => new XElement(Tns + "int", p))), ("ErrorCode", SUCCESS));
             }
             case "IntUploadResultsWithMetaData":
@@ -128,7 +128,7 @@ public static class SurveyServer
             case "ResultsFileDelete":
             {
                 // The device has deleted its copy: what is left of that upload's chunks goes too.
-                string parts = Path.Combine(data, "Uploads", (string)arg("uploadGuid"));
+                string parts = UploadFolder(data, (string)arg("uploadGuid"));
                 if (Directory.Exists(parts))
                     Directory.Delete(parts, true);
                 return Reply(operation);
@@ -148,31 +148,25 @@ public static class SurveyServer
 
         string results = Path.Combine(UserFolder(data, user), "Results");
         string final = Path.Combine(results, id + ".zip");
+        string parts = UploadFolder(data, id);
         if (chunk >= 1 && chunk <= chunks)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(PartFile(data, id, chunk)));
-            File.WriteAllBytes(PartFile(data, id, chunk), Convert.FromBase64String((string)arg("data") ?? ""));
+            Directory.CreateDirectory(parts);
+            File.WriteAllBytes(Parts.PartFile(parts, chunk), Convert.FromBase64String((string)arg("data") ?? ""));
         }
         if (File.Exists(final))
             return SUCCESS;
-        if (Enumerable.Range(1, chunks).Any(p => !File.Exists(PartFile(data, id, p))))
-            return PARTIALSUCCESS;
-
         Directory.CreateDirectory(results);
-        using (FileStream file = File.Create(final))
-        {
-            for (int p = 1; p <= chunks; p++)
-                file.Write(File.ReadAllBytes(PartFile(data, id, p)));
-        }
+        if (!Parts.Join(parts, chunks, final))
+            return PARTIALSUCCESS;
         new XElement("Upload", new XElement("Survey", surveyId), new XElement("Device", (string)arg("DeviceId")),
             XElement.Parse((string)arg("MetaData") ?? "<MetaData/>")).Save(Path.Combine(results, id + ".meta.xml"));
-        Directory.Delete(Path.Combine(data, "Uploads", id), true);
         return SUCCESS;
     }
 
-    static string PartFile(string data, string id, int part)
+    static string UploadFolder(string data, string id)
     {
-        return Path.Combine(data, "Uploads", id, part + ".part");
+        return Path.Combine(data, "Uploads", id);
     }
 
     static XElement Reply(string operation, params (string Name, object Value)[] members)
