@@ -1,10 +1,8 @@
 using System.IO.Compression;
-using Android.Graphics;
 using CyveNex;
 using SolvaTix;
 using SymeMex.Operations.Services;
 using Xunit;
-using Path = System.IO.Path;
 
 namespace SymeMex.Tests
 {
@@ -26,9 +24,8 @@ namespace SymeMex.Tests
             phone.Command("answer Take A Photo");
 
             string photo = Assert.Single(Attached("*.jpg"));
-            var size = new BitmapFactory.Options { InJustDecodeBounds = true };
-            BitmapFactory.DecodeFile(photo, size);
-            Assert.Equal((int)ImageSize.Small, Math.Max(size.OutWidth, size.OutHeight));
+            var size = ImageTests.SizeOf(photo);
+            Assert.Equal((int)ImageSize.Small, Math.Max(size.Width, size.Height));
 
             phone.Command("submit");
             Assert.Contains("q4: [file]" + Path.GetFileName(photo) + "[/file]\r\n", SurveyPhone.Responses);

@@ -15,7 +15,7 @@ namespace SymeMex.Tests
             TestDevice.Reset();
         }
 
-        private static (int Width, int Height, string Mime) SizeOf(string path)
+        internal static (int Width, int Height, string Mime) SizeOf(string path)
         {
             var options = new BitmapFactory.Options { InJustDecodeBounds = true };
             BitmapFactory.DecodeFile(path, options);

@@ -1,4 +1,3 @@
-using CyveNex;
 using SolvaTix;
 using Xunit;
 
@@ -17,14 +16,7 @@ namespace SymeMex.Tests
 
         private void LoggedIn(params Statistic[] stats)
         {
-            string data = TestDevice.Reset();
-            var user = new User { Id = Guid.NewGuid(), Username = "bob", EncryptedPassword = "secret", Url = "http://127.0.0.1:9" };
-            UsersData.Instance.AddUser(user, true);
-            Settings.Instance.DemoMode = false;
-            Settings.Instance.RememberMe = true;
-            Settings.Instance.RememberMeUser = user.Id;
-            Settings.Instance.AutoSendResponses = false;
-            Settings.Instance.Save();
+            string data = TestDevice.ResetRemembered("bob");
             List<Statistic> list = StatsFile.Read();
             list.Clear();
             list.AddRange(stats);

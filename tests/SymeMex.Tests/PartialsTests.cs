@@ -8,6 +8,12 @@ namespace SymeMex.Tests
         private static string SavePartialOnPageTwo(Phone.Device phone)
         {
             SurveyPhone.ToPageTwo(phone);
+            return SavePartial(phone);
+        }
+
+        /// <summary>Saves the survey as a partial under the name offered; returns the screen shown after.</summary>
+        private static string SavePartial(Phone.Device phone)
+        {
             Assert.Contains("[entry txtPartialName]", phone.Command("link Save"));
             phone.Command("tap btnOK");
             return phone.Command("answer OK");
@@ -47,9 +53,7 @@ namespace SymeMex.Tests
             phone.Command("tap btnNewSurvey");
             phone.Command("fill q1 Bob");
             phone.Command("submit");
-            phone.Command("link Save");
-            phone.Command("tap btnOK");
-            Assert.Contains("[row] Partial 2", phone.Command("answer OK"));
+            Assert.Contains("[row] Partial 2", SavePartial(phone));
 
             phone.Command("tap PartialSubmit.png");
             phone.Command("answer Yes");

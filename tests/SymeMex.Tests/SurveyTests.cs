@@ -1,4 +1,3 @@
-using CyveNex;
 using SolvaTix;
 using Xunit;
 
@@ -16,14 +15,7 @@ namespace SymeMex.Tests
 
         public static Phone.Device Start(string survey = Survey)
         {
-            string data = TestDevice.Reset();
-            var user = new User { Id = Guid.NewGuid(), Username = "ann", EncryptedPassword = "secret", Url = "http://127.0.0.1:9" };
-            UsersData.Instance.AddUser(user, true);
-            UsersData.Instance.SetLoggedInUser(user.Id);
-            Settings.Instance.DemoMode = false;
-            Settings.Instance.RememberMe = true;
-            Settings.Instance.RememberMeUser = user.Id;
-            Settings.Instance.AutoSendResponses = false;
+            string data = TestDevice.ResetRemembered("ann");
             Settings.Instance.SubmitMessageType = SubmitMessage.eNone;
             Settings.Instance.TimeoutMessageTime = 600;
             Settings.Instance.Save();
@@ -51,13 +43,13 @@ namespace SymeMex.Tests
 
         public static string Responses => File.ReadAllText(Path.Combine(Folder, "responses.txt"));
 
-        /// <summary>Turns the survey page's file timeouts off, so the Settings page's minutes apply on the next page.</summary>
-        public static void UseSettingsPageMinutes()
+        /// <summary>Turns the survey file's timeouts off, so the Settings page's minutes apply from the next page.</summary>
+        public static void UseSettingsPageMinutes(bool autoSubmit)
         {
             Settings.Instance.UseSurveySettings = false;
             Settings.Instance.UseIdleTimeout = true;
             Settings.Instance.IdleTimeout = 1;
-            Settings.Instance.AutoSubmitLast = true;
+            Settings.Instance.AutoSubmitLast = autoSubmit;
             Settings.Instance.AutoSubmitTime = 1;
         }
 
@@ -129,8 +121,7 @@ namespace SymeMex.Tests
             Assert.Contains("Status: incomplete\r\n", SurveyPhone.Responses);
             Assert.Contains("q1: Ann\r\n", SurveyPhone.Responses);
 
-            SurveyPhone.UseSettingsPageMinutes();
-            Settings.Instance.AutoSubmitLast = false;
+            SurveyPhone.UseSettingsPageMinutes(autoSubmit: false);
             SurveyPhone.ToPageTwo(phone);
             Assert.DoesNotContain("-- popup", phone.WaitFor("-- popup", 5));
             SurveyPhone.IdleAMinute();
@@ -148,7 +139,7 @@ namespace SymeMex.Tests
             Assert.Contains("Page 1 of 2", phone.WaitFor("Page 1 of 2", 30));
             Assert.Contains("q1: Ann\r\nq2: Good\r\nq3: 12\r\n", SurveyPhone.Responses);
 
-            SurveyPhone.UseSettingsPageMinutes();
+            SurveyPhone.UseSettingsPageMinutes(autoSubmit: true);
             SurveyPhone.ToPageTwo(phone);
             phone.Command("fill q3 7");
             Assert.DoesNotContain("Page 1 of 2", phone.WaitFor("Page 1 of 2", 5));

@@ -1,6 +1,6 @@
-using Microsoft.Extensions.DependencyInjection;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using SymeMex;
-using SymeMex.Platform;
 using Xunit;
 
 // The app keeps its state in statics (settings, users, the data folder), as on a phone with one app.
@@ -10,7 +10,7 @@ namespace SymeMex.Tests
 {
     /// <summary>
     /// The phone before the app starts: one data folder for the test run, emptied by Reset, and the platform
-    /// classes registered in AppData.DIContainer as XFormsApp.RegisterPlatformIoC registers them.
+    /// classes registered in AppData.DIContainer by XFormsApp.RegisterPlatformIoC.
     /// </summary>
     public static class TestDevice
     {
@@ -27,19 +27,27 @@ namespace SymeMex.Tests
             }
             Directory.CreateDirectory(DataFolder);
             Android.App.Application.SetDataFolder(DataFolder);
-            IServiceCollection services = new ServiceCollection();
-            services.AddSingleton<IAppVersion, Platform.Droid.Version_Android>();
-            services.AddSingleton<Branding.IBrand, Branding.Snap>();
-            services.AddSingleton<INetwork, Platform.Droid.Network>();
-            services.AddSingleton<IDevice, Platform.Droid.Device>();
-            services.AddSingleton<IBattery, Platform.Droid.Battery>();
-            services.AddSingleton<IOrientationService, Platform.Droid.OrientationAndroid>();
-            services.AddSingleton<IAudioService, Platform.Droid.AudioService>();
-            services.AddSingleton<IKeyboardHelper, Platform.Droid.KeyboardHelper>();
-            AppData.DIContainer = services.BuildServiceProvider();
+            // XFormsApp's own registration; it uses nothing of the app object, so none is started.
+            typeof(SymeMex.UI.XFormsApp).GetMethod("RegisterPlatformIoC", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(RuntimeHelpers.GetUninitializedObject(typeof(SymeMex.UI.XFormsApp)), null);
             Settings.Instance.Load();
             CyveNex.UsersData.Instance.Start();
             return DataFolder;
+        }
+
+        /// <summary>Reset, then a user logged in with Remember me on, demo mode and auto-send off.</summary>
+        public static string ResetRemembered(string username)
+        {
+            string data = Reset();
+            var user = new CyveNex.User { Id = Guid.NewGuid(), Username = username, EncryptedPassword = "secret", Url = "http://127.0.0.1:9" };
+            CyveNex.UsersData.Instance.AddUser(user, true);
+            CyveNex.UsersData.Instance.SetLoggedInUser(user.Id);
+            Settings.Instance.DemoMode = false;
+            Settings.Instance.RememberMe = true;
+            Settings.Instance.RememberMeUser = user.Id;
+            Settings.Instance.AutoSendResponses = false;
+            Settings.Instance.Save();
+            return data;
         }
     }
 }
