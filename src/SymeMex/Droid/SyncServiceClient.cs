@@ -386,7 +386,7 @@ namespace SymeMex.Droid {
         public static System.ServiceModel.Channels.Binding CreateDefaultBinding() {
             System.ServiceModel.Channels.CustomBinding result = new System.ServiceModel.Channels.CustomBinding();
             result.Elements.Add(new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8));
-            System.ServiceModel.Channels.HttpTransportBindingElement transport = new System.ServiceModel.Channels.HttpTransportBindingElement();
+            System.ServiceModel.Channels.HttpTransportBindingElement transport = new System.ServiceModel.Channels.HttpsTransportBindingElement();
             transport.MaxBufferPoolSize = ((long)(200000));
             transport.MaxBufferSize = 200000;
             transport.MaxReceivedMessageSize = ((long)(200000));
