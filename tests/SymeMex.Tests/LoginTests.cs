@@ -127,12 +127,17 @@ namespace SymeMex.Tests
             using WebApplication newServer = StartServer(newData, "active");
             string membership = Path.Combine(newData, "membership.txt");
             string newUrl = newServer.Urls.First() + "/CyveNexServer/WebServiceSurveys.asmx";
-            File.WriteAllText(membership, "bob " + newUrl + "\n");
             Environment.SetEnvironmentVariable("SNAPMEMBERSHIP_FILE", membership);
             try
             {
+                // The sign-in service names the server that said "moved": the login fails as a whole.
+                File.WriteAllText(membership, "bob " + server.Urls.First() + "/CyveNexServer/WebServiceSurveys.asmx\n");
                 SetServer(phone, server);
+                string screen = LogIn(phone, "secret", "[entry txtPassword] (");
+                Assert.Contains("[entry txtPassword] (", screen);
+                Assert.Contains("[label] " + Res.LoginInfoFailed, screen);
 
+                File.WriteAllText(membership, "bob " + newUrl + "\n");
                 Assert.Contains("[button buttonLogin] bob", LogIn(phone, "secret"));
                 Assert.Equal(newUrl, UsersData.Instance.LoggedInUser.Url);
             }

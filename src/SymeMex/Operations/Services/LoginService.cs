@@ -44,6 +44,7 @@ namespace SymeMex.Operations.Services
                 }
                 else
                 {
+                    DrabeTor.Error("Exception whilst logging in (RemoteLogin)", ex);
                     Result = REPLY_CODES.UNKNOWNFAILURE;
                 }
             }
@@ -268,9 +269,9 @@ namespace SymeMex.Operations.Services
                     bResult = false;
                     break;
                 case REPLY_CODES.USER_MOVED:
-                    // ErrorCode is overwritten with the URL lookup result, so a moved user can
-                    // return SUCCESS here while bResult stays false.
-                    ErrorCode = GetURL(userToLogin.Username, out string urlToLogin);
+                    // ErrorCode stays USER_MOVED, so the caller treats this attempt as failed
+                    // whatever the URL lookup gives.
+                    GetURL(userToLogin.Username, out string urlToLogin);
                     if (!string.IsNullOrWhiteSpace(urlToLogin))
                     {
                         // Retry only when the server address really changed; a repeat of the
