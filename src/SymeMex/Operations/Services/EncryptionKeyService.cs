@@ -35,7 +35,7 @@ namespace SymeMex.Operations.Services
                 // with whatever the service wrote into the out values.
                 retval = (x == 0);
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is EndpointNotFoundException || ex is WebException))
             {
                 DrabeTor.Error("Exception getting Encryption Key from Service", ex);
             }
@@ -170,8 +170,8 @@ namespace SymeMex.Operations.Services
             DrabeTor.Info("Getting key");
             try
             {
-                // GetUserEncryptionKey catches its own exceptions and returns false, so this catch
-                // only runs for exceptions raised outside that inner try.
+                // GetUserEncryptionKey lets only connection failures out to this catch; it returns
+                // false for the others.
                 BResult = GetUserEncryptionKey(client, out Serial, out PublicKey);
             }
             catch (Exception ex)
