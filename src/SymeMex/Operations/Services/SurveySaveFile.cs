@@ -58,9 +58,11 @@ namespace SymeMex.Operations.Services
                 // the "<?xml" header.
                 if (AppData.Platform == SymeMex.Platform.DeviceType.WPF)
                 {
-                    // A failed encryption gives an empty string, which is still written and
-                    // reported as saved.
+                    // A failed encryption gives an empty string: nothing is written and Save
+                    // returns false.
                     encstate = EncryptStateNew(rawState);
+                    if (encstate == string.Empty)
+                        throw new InvalidOperationException("The survey state could not be encrypted");
                 }
                 else
                 {
@@ -106,10 +108,8 @@ namespace SymeMex.Operations.Services
                 {
                     state = DeserialiseState(encstate);
                 }
-
-                // On WPF a plain XML file is also fed through decryption; that gives an empty
-                // string and replaces the state parsed just above with an empty one.
-                if (AppData.Platform == SymeMex.Platform.DeviceType.WPF || IsEncrypted(encstate))
+                // Only a file that is not plain XML is fed through decryption.
+                else if (AppData.Platform == SymeMex.Platform.DeviceType.WPF || IsEncrypted(encstate))
                 {
                     state = DeserialiseState(DecryptState(encstate));
                 }
