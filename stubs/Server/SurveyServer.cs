@@ -88,7 +88,7 @@ public static class SurveyServer
                 return Reply(operation, ("ErrorCode", code), ("filedetails", surveys.Select(s => new XElement(Tns + "SurveyInfo",
                     new XElement(Tns + "Id", s.Id), new XElement(Tns + "DisplayName", s.Name), new XElement(Tns + "FileName", s.Id + ".zip"),
                     new XElement(Tns + "ServerPath", "Users/" + user + "/Surveys"), new XElement(Tns + "Version", s.Version),
-                    new XElement(Tns + "FileLength", new FileInfo(s.Zip).Length), new XElement(Tns + "WebHostVersion", 1), new XElement(Tns + "Status", s.Status)))));
+                    new XElement(Tns + "FileLength", File.Exists(s.Zip) ? new FileInfo(s.Zip).Length : 0), new XElement(Tns + "WebHostVersion", 1), new XElement(Tns + "Status", s.Status)))));
             }
             case "IntGetSurvey":
             case "IntGetSurveySection":

@@ -456,9 +456,9 @@ namespace SymeMex.Operations.Services
                     continue;
 
                 DrabeTor.Info("Copy out Response before deleting: " + strRemoveFolders[i]);
-                // Takes the name of the folder's parent, not of the folder itself, as the key for
-                // the user lookup.
-                string surveyId = Path.GetFileName(Path.GetDirectoryName(strRemoveFolders[i]));
+                // The survey folder sits in Users/<user folder>/Surveys: the user folder's name is
+                // the key for the user lookup.
+                string surveyId = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(strRemoveFolders[i])));
                 ResultsUploadService.CopyOutResponse(UsersData.Instance.GetUserDetails(surveyId), strRemoveFolders[i], FolderHelper.ResponsesFolder);
 
                 DrabeTor.Info("Delete Survey:" + strRemoveFolders[i]); 
@@ -526,9 +526,6 @@ namespace SymeMex.Operations.Services
 
                 var updateMessage = $"Survey Updated. Completed {counter}/{total}";
                 SendReplyString(4132u, updateMessage);
-                // DownloadFile can return true without writing this file, for example after a
-                // failed call or a chunked download that stopped short. Unzip above then throws or
-                // reads a stale file.
                 File.Delete(downloadFile);
 				counter++;
             }
@@ -627,10 +624,9 @@ namespace SymeMex.Operations.Services
                     }
 
                     FileMode filemode;
-                    // CreateNew throws if an empty partial file exists; the catch below then
-                    // returns false.
+                    // An empty partial file left by an earlier run is started again.
                     if (iResumeOffset == 0)
-                        filemode = FileMode.CreateNew;
+                        filemode = FileMode.Create;
                     else
                         filemode = FileMode.Append;
 
@@ -648,8 +644,8 @@ namespace SymeMex.Operations.Services
                             byte[] _output = ServerGetSections(client, survey, survey.Version, iResumeOffset, out reply);
                             if (reply != REPLY_CODES.SUCCESS || _output == null)
                             {
-                                // A failed chunk ends the loop without error. The method still
-                                // returns true, and the partial file is kept.
+                                // A failed chunk ends the loop; the partial file is kept and the
+                                // method returns false below.
                                 break;
                             }
 
@@ -670,6 +666,10 @@ namespace SymeMex.Operations.Services
                             File.Delete(strDownloadFile);
 
                         File.Move(strTempDownloadfile, strDownloadFile);
+                    }
+                    else
+                    {
+                        return false;
                     }
                 }
                 else
@@ -703,7 +703,7 @@ namespace SymeMex.Operations.Services
                         DrabeTor.Info("Download failed:" + reply.ToString());
                     }
 
-                    // A failed or empty reply writes nothing, yet the method still returns true.
+                    // A failed or empty reply writes nothing, and the method returns false.
                     if (reply == REPLY_CODES.SUCCESS && _output != null)
                     {
                         DrabeTor.Info("Download length:" + _output.Length);
@@ -712,6 +712,10 @@ namespace SymeMex.Operations.Services
                             BinaryWriter writeFile = new BinaryWriter(f);
                             writeFile.Write(_output, 0, _output.Length);
                         }
+                    }
+                    else
+                    {
+                        return false;
                     }
                     _output = null;
                 }
