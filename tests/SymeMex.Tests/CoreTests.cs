@@ -95,6 +95,17 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void OnlyResultsZipsNamedSurveyGuidAndCountAreIndexed()
+        {
+            string data = TestDevice.Reset();
+            foreach (var (name, valid) in new[] { ("Survey.zip", false), ("Survey.notaguid.3.zip", false), ("Survey." + Guid.NewGuid() + ".3.zip", true) })
+            {
+                Zip.ZipFiles(new List<string>(), Path.Combine(data, name));
+                Assert.Equal(valid, new Operations.Services.ResponsesIndexEntry(Path.Combine(data, name)).IsValid);
+            }
+        }
+
+        [Fact]
         public void SettingsAreSavedAndLoadedBack()
         {
             TestDevice.Reset();

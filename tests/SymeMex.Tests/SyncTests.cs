@@ -60,6 +60,9 @@ namespace SymeMex.Tests
             byte[] picture = AddSurvey("S2", "1", "Big survey", 200000);
             LoginTests.SetServer(phone, server);
             LoginTests.LogIn(phone, "secret");
+            // An empty part file, left by an earlier run whose first section failed, is started again.
+            Directory.CreateDirectory(FolderHelper.DownloadFolder);
+            File.Create(Path.Combine(FolderHelper.DownloadFolder, "S2.zip1.partial")).Dispose();
 
             string screen = Sync("[row] Customer survey");
 
@@ -75,6 +78,13 @@ namespace SymeMex.Tests
             Assert.Equal("2", FolderHelper.Version(Path.Combine(FolderHelper.SurveyFolder, "S1")));
             Assert.Contains("Customer survey v2", File.ReadAllText(Path.Combine(FolderHelper.SurveyFolder, "S1", "S1.msf")));
             Assert.False(Directory.Exists(Path.Combine(FolderHelper.SurveyFolder, "S2")));
+
+            // A new version that the server cannot hand out leaves the survey as it was.
+            AddSurvey("S1", "3", "Customer survey");
+            File.Delete(Path.Combine(serverData, "Users", "bob", "Surveys", "S1.zip"));
+            Sync(Res.SyncLabelComplete);
+            Assert.Equal("2", FolderHelper.Version(Path.Combine(FolderHelper.SurveyFolder, "S1")));
+            Assert.True(File.Exists(Path.Combine(FolderHelper.SurveyFolder, "S1", "S1.msf")));
         }
 
         [Fact]
@@ -85,8 +95,16 @@ namespace SymeMex.Tests
             LoginTests.LogIn(phone, "secret");
             Sync("[row] Customer survey");
             Guid response = Guid.NewGuid();
-            File.WriteAllText(Path.Combine(FolderHelper.SurveyFolder, "S1", "responses." + response + ".txt"),
-                "<ENCRYPT><DATA>***START SURVEY DATA***\nSurvey: Customer survey\nq1: Ann\n");
+            const string text = "<ENCRYPT><DATA>***START SURVEY DATA***\nSurvey: Customer survey\nq1: Ann\n";
+            File.WriteAllText(Path.Combine(FolderHelper.SurveyFolder, "S1", "responses." + response + ".txt"), text);
+            // Another user of the phone, whose responses are sent with her own key.
+            using RSA aliceKey = RSA.Create(1024);
+            UsersData.Instance.AddUser(new User { Id = Guid.NewGuid(), Username = "alice", EncryptedPassword = EncryptRSAPublic.EncryptString2048("pw"),
+                Url = UsersData.Instance.LoggedInUser.Url, CertificateSerial = "ALICE", CertificatePublicKey = aliceKey.ToXmlString(false) }, true);
+            string alice = Path.Combine(TestDevice.DataFolder, "Users", "alice");
+            Directory.CreateDirectory(Path.Combine(alice, "Surveys", "S1"));
+            Directory.CreateDirectory(Path.Combine(alice, "Results"));
+            File.WriteAllText(Path.Combine(alice, "Surveys", "S1", "responses." + Guid.NewGuid() + ".txt"), text);
 
             string received = Path.Combine(serverData, "Users", "bob", "Results", response + ".zip");
             Sync("Synchronise");
@@ -104,6 +122,18 @@ namespace SymeMex.Tests
             Assert.Contains("q1: Ann", plain);
             LoginTests.WaitUntil(() => StatsFile.Read().Any(s => s.Type == StatType.Uploaded && s.User == "bob" && s.SurveyName == "Customer survey" && s.Count == 1), 10);
             Assert.Empty(Directory.GetFiles(FolderHelper.ResponsesFolder));
+            LoginTests.WaitUntil(() => Directory.GetFiles(Path.Combine(alice, "Results"), "*.zip").Length == 1, 10);
+            using (ZipArchive zip = ZipFile.OpenRead(Directory.GetFiles(Path.Combine(alice, "Results"), "*.zip")[0]))
+                Assert.StartsWith("<ENCRYPT>ALICE<DATA>", new StreamReader(zip.Entries.Single(e => e.Name.EndsWith(".txt")).Open()).ReadToEnd());
+
+            // The server holds this response already but refuses it now, its survey withdrawn: it stays on the phone.
+            Guid again = Guid.NewGuid();
+            File.WriteAllText(Path.Combine(FolderHelper.SurveyFolder, "S1", "responses." + again + ".txt"), text);
+            File.WriteAllText(Path.Combine(serverData, "Users", "bob", "Results", again + ".zip"), "");
+            File.WriteAllText(Path.Combine(serverData, "Users", "bob", "Surveys", "surveys.txt"), "");
+            Sync("Synchronise");
+            LoginTests.WaitUntil(() => !File.Exists(Path.Combine(FolderHelper.SurveyFolder, "S1", "S1.msf")), 20);
+            Assert.Single(Directory.GetFiles(FolderHelper.ResponsesFolder, "*" + again + "*.zip"));
         }
 
         [Fact]

@@ -88,8 +88,8 @@ namespace SymeMex.Operations.Services
                     ContainsEmailAlerts = hasEmailAlert;
 
                     string[] parts = System.IO.Path.GetFileNameWithoutExtension(currentfile).Split('.');
-                    // With fewer than two dot-separated parts, Filename, SurveyId and ResponseGuid
-                    // stay unset while the entry can still be valid.
+                    // With fewer than two dot-separated parts there is no survey id and guid, and
+                    // the entry is invalid.
                     if (parts.Length >= 2)
                     {
                         Filename = System.IO.Path.GetFileName(currentfile);
@@ -104,6 +104,10 @@ namespace SymeMex.Operations.Services
                         SurveyId = GetSurveyId(Filename);
                         SurveyStatsName = GetStatsName(Filename);
                     }
+                    else
+                    {
+                        isvalid = false;
+                    }
 
                     int count = 0;
                     // The count is optional; with no third part it stays 0. For example,
@@ -111,8 +115,8 @@ namespace SymeMex.Operations.Services
                     if (parts.Length >= 3)
                     {
                         // A count that is not a number makes the entry invalid even if the guid
-                        // parsed.
-                        isvalid = Int32.TryParse(parts[2], out count);
+                        // parsed; a number does not make up for a guid that did not.
+                        isvalid &= Int32.TryParse(parts[2], out count);
                     }
                     if (isvalid)
                     {

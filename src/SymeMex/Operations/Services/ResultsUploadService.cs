@@ -605,6 +605,10 @@ namespace SymeMex.Operations.Services
                         File.Delete(strFile);
                     }
                 }
+                else
+                {
+                    bResultsOK = false;
+                }
             }
             catch (Exception ex)
             {
@@ -666,8 +670,8 @@ namespace SymeMex.Operations.Services
 
                 if (responsesFiles != null && responsesFiles.Length > 0)
                 {
-                    string encryptionSerial = CyveNex.UsersData.Instance.LoggedInUser.CertificateSerial;
-                    string encryptionKey = CyveNex.UsersData.Instance.LoggedInUser.CertificatePublicKey;
+                    string encryptionSerial = user.CertificateSerial;
+                    string encryptionKey = user.CertificatePublicKey;
                     DrabeTor.Info("Encryption serial = " + encryptionSerial);
 
                     foreach (string strResponsesFileName in responsesFiles)
@@ -962,9 +966,8 @@ namespace SymeMex.Operations.Services
                             else
                             {
                                 // When the server cannot report missing chunks, only a
-                                // single-chunk file without attachments gets past this check.
-                                // Nothing is sent for it, and retval keeps the code from the
-                                // query.
+                                // single-chunk file without attachments gets past this check,
+                                // and it is sent whole as its one part.
                                 if (!bServerSupportMissingSections)
                                 {
                                     if (numchunks > 1 || indexLine.ContainsAttachments)
@@ -972,16 +975,19 @@ namespace SymeMex.Operations.Services
                                         DrabeTor.Info("Server either failed to respond or does not support multipart files: this file is too large.");
                                         retval = REPLY_CODES.VERSIONWRONG;
                                     }
+                                    else
+                                    {
+                                        retval = DoSendFilePart(client, indexLine, user, strZipFileFullPath, 1, numchunks);
+                                    }
                                 }
                                 else if (missingChunks != null && missingChunks.Length == 0)
                                 {
                                     // Detected an empty missing Chunk array.  This should not take place and occurs occasionally when encountering a heavy load of simultaneous uploads.
                                     // This tolerates these scenario by pushing a 0 chunk to the server.
-                                    // If in fact no chunks are required, this push will be handled by the server's null response.
+                                    // If in fact no chunks are required, the server answers this push with success.
                                     try
                                     {
-                                        DoSendFilePart(client, indexLine, user, strZipFileFullPath, 0, numchunks);
-                                        retval = REPLY_CODES.SUCCESS;
+                                        retval = DoSendFilePart(client, indexLine, user, strZipFileFullPath, 0, numchunks);
                                     }
                                     catch (Exception ex)
                                     {
