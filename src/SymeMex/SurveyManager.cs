@@ -181,14 +181,16 @@ namespace SymeMex
                             Settings.Instance.AutoSubmitTime = int.TryParse(keyitem.Value, out autosubmittime) ? autosubmittime : 0;
                             break;
 
-                        // This key and HIDESUBMITMESSAGE both write SubmitMessageType. Whichever
-                        // is enumerated later decides, and a non-"YES" value on either resets it
-                        // to eDefault.
+                        // This key and HIDESUBMITMESSAGE both write SubmitMessageType, but only a
+                        // "YES" writes it, so a later "NO" on the other key keeps the type chosen.
+                        // When both are "YES", whichever is enumerated later decides.
                         case "DIFFERENTSUBMITMESSAGE":
-                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.eCustom : SubmitMessage.eDefault;
+                            if (keyitem.Value == "YES")
+                                Settings.Instance.SubmitMessageType = SubmitMessage.eCustom;
                             break;
                         case "HIDESUBMITMESSAGE":
-                            Settings.Instance.SubmitMessageType = keyitem.Value == "YES" ? SubmitMessage.eNone : SubmitMessage.eDefault;
+                            if (keyitem.Value == "YES")
+                                Settings.Instance.SubmitMessageType = SubmitMessage.eNone;
                             break;
                         case "SUBMITMESSAGE":
                             Settings.Instance.SubmitMessage = keyitem.Value;
@@ -400,8 +402,9 @@ namespace SymeMex
 
         /// <summary>
         /// Expects six comma-separated fields per line: date, time, user, survey name, type and
-        /// count. A malformed line stops the whole read, so lines before it are returned and the
-        /// rest are lost. The file is deleted in finally whether or not parsing succeeded.
+        /// count. A blank or short line is skipped; any other malformed line stops the whole read,
+        /// so lines before it are returned and the rest are lost. The file is deleted in finally
+        /// whether or not parsing succeeded.
         /// </summary>
         public List<Statistic> LoadOldStats()
         {
@@ -415,6 +418,8 @@ namespace SymeMex
                     foreach (string s in lines)
                     {
                         string[] parts = s.Split(',');
+                        if (parts.Length < 6)
+                            continue;
                         Statistic stat = new Statistic();
                         // Date and time are joined and parsed with the current culture.
                         stat.Date = Convert.ToDateTime(parts[0] + " " + parts[1]);
@@ -507,8 +512,9 @@ namespace SymeMex
                     try
                     {
                         oldVersion = File.ReadAllText(VersionFile);
-                        // A leading non-digit is dropped, so "v4.2" is compared as "4.2".
-                        if (!((char.IsDigit(oldVersion.ToCharArray()[0]) == true)))
+                        // A leading non-digit is dropped, so "v4.2" is compared as "4.2". An empty
+                        // file is compared as "", like a missing one.
+                        if (oldVersion.Length > 0 && !((char.IsDigit(oldVersion.ToCharArray()[0]) == true)))
                         oldVersion = oldVersion.Remove(0, 1);
                     }
                     catch (FileNotFoundException)
@@ -665,7 +671,7 @@ namespace SymeMex
                         {
                             var hasPartials = System.IO.Directory.Exists(Path.Combine(SolvaTix.FolderHelper.PartialsFolder, f)) && System.IO.Directory.GetFiles(Path.Combine(SolvaTix.FolderHelper.PartialsFolder, f)).Length > 0;
                             var surveyPaused = SolvaTix.FolderHelper.SurveyPaused(Path.Combine(SolvaTix.FolderHelper.SurveyFolder, f));
-                            var hasMsf = Directory.GetFiles(Path.Combine(SolvaTix.FolderHelper.SurveyFolder, f), "*.msf").Count() > 0;
+                            var hasMsf = Directory.Exists(Path.Combine(SolvaTix.FolderHelper.SurveyFolder, f)) && Directory.GetFiles(Path.Combine(SolvaTix.FolderHelper.SurveyFolder, f), "*.msf").Count() > 0;
                             // A paused survey is still listed when it has partial responses.
                             // Without partials, a survey must have an .msf file and must not be
                             // paused.

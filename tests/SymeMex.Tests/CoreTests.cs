@@ -23,6 +23,12 @@ namespace SymeMex.Tests
 
             Assert.Equal(AppData.Version, File.ReadAllText(Path.Combine(data, "Version.txt")));
             Assert.Equal(33, Settings.Instance.AutoSyncTime);
+
+            // An empty version file, as a rewrite cut short leaves it, is rewritten and the settings still load.
+            File.WriteAllText(Path.Combine(data, "Version.txt"), "");
+            File.WriteAllText(Path.Combine(data, "Settings.xml"), File.ReadAllText(Path.Combine(data, "Settings.xml")).Replace(">33<", ">44<"));
+            SurveyManager.Instance.Initialise();
+            Assert.Equal((AppData.Version, 44), (File.ReadAllText(Path.Combine(data, "Version.txt")), Settings.Instance.AutoSyncTime));
         }
 
         [Fact]
@@ -31,7 +37,7 @@ namespace SymeMex.Tests
             string data = TestDevice.Reset();
             Directory.CreateDirectory(Path.Combine(data, "Users"));
             File.WriteAllText(Path.Combine(data, "Version.txt"), "v4.2");
-            File.WriteAllText(Path.Combine(data, "Settings.txt"), "UPDATETIMER:900\r\nKIOSKMODE:YES\nSYNCBATTERY:30\nHIDESUBMITMESSAGE:YES\nURL:http//old.example:8080/CyveNexServer\nDISABLEAPPTIMEOUT:YES\n");
+            File.WriteAllText(Path.Combine(data, "Settings.txt"), "UPDATETIMER:900\r\nKIOSKMODE:YES\nSYNCBATTERY:30\nDIFFERENTSUBMITMESSAGE:YES\nHIDESUBMITMESSAGE:NO\nURL:http//old.example:8080/CyveNexServer\nDISABLEAPPTIMEOUT:YES\n");
             File.WriteAllText(Path.Combine(data, "Users.txt"), "bob,HASH,42,ENC,https://srv.example,False,SER,KEY\nshort,line\n");
             File.WriteAllText(Path.Combine(data, "Statistics.txt"), "2026-12-01,10:30,bob,Survey A,C,1\n2026-12-02,11:00,bob,Survey A,P,2\n");
 
@@ -40,7 +46,7 @@ namespace SymeMex.Tests
             Assert.Equal(15, Settings.Instance.AutoSyncTime);
             Assert.True(Settings.Instance.KioskMode);
             Assert.Equal(50, Settings.Instance.BatteryPercent);
-            Assert.Equal(SubmitMessage.eNone, Settings.Instance.SubmitMessageType);
+            Assert.Equal(SubmitMessage.eCustom, Settings.Instance.SubmitMessageType);
             Assert.Equal("http://old.example:8080/CyveNexServer", Settings.Instance.Url);
             Assert.False(Settings.Instance.EnableAppTimeout);
             User bob = UsersData.Instance.GetUserDetails("bob");
@@ -86,11 +92,14 @@ namespace SymeMex.Tests
             AddSurvey("s5", "No msf", false);
             Directory.CreateDirectory(Path.Combine(FolderHelper.PartialsFolder, "s4"));
             File.WriteAllText(Path.Combine(FolderHelper.PartialsFolder, "s4", "partial1.xml"), "partial");
+            // A survey left only in the partials folder is still listed, under its folder name.
+            Directory.CreateDirectory(Path.Combine(FolderHelper.PartialsFolder, "snz_only_partials"));
+            File.WriteAllText(Path.Combine(FolderHelper.PartialsFolder, "snz_only_partials", "partial1.xml"), "partial");
 
             List<SurveyData> surveys = SurveyManager.Instance.GetListSurveys();
 
-            Assert.Equal(new[] { "Paused with partials", "Survey 2", "Survey 10" }, surveys.Select(s => s.displayname));
-            Assert.Equal(new[] { true, false, false }, surveys.Select(s => s.HasPartials));
+            Assert.Equal(new[] { "Paused with partials", "Survey 2", "Survey 10", "Z only partials" }, surveys.Select(s => s.displayname));
+            Assert.Equal(new[] { true, false, false, true }, surveys.Select(s => s.HasPartials));
             Assert.Equal(Path.Combine(FolderHelper.SurveyFolder, "s2", "s2.msf"), surveys[1].msf);
         }
 
