@@ -136,7 +136,7 @@ namespace SupportUploadShared
             }
             catch (Exception ex)
             {
-                Console.Write("Exception getting Log File Label", ex);
+                Console.Write("Exception getting Log File Label: {0}", ex);
             }
             return Localisation.Resources.SubmitLogOptionLogs + " (" + (fileSize / 1024).ToString() + "K)";
         }
@@ -428,6 +428,7 @@ namespace SupportUploadShared
             catch (Exception ex)
             {
                 DrabeTor.Error("StartUpload: Exception uploading file", ex);
+                SolvaTix.DispatchAdapter.Invoke(delegate { UploadStatus = UploadStatus.UploadFailed; UploadPercent = string.Empty; });
             }
         }
 

@@ -89,6 +89,20 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void UploadCutOffByTheServerEndsFailed()
+        {
+            OpenRefNumber();
+            var upload = Utils.Locator.UploadViewModel;
+            upload.RefNumber = "12345";
+            ((IDisposable)server).Dispose();
+
+            upload.UploadFiles(true, false, false);
+
+            phone.Command("screen");
+            Assert.Equal(SupportUploadShared.UploadStatus.UploadFailed, upload.UploadStatus);
+        }
+
+        [Fact]
         public void LogsOnlyUploadHoldsTheTextLogsAndNotTheOtherFiles()
         {
             OpenRefNumber(new byte[10], "SelectLogs");
