@@ -148,10 +148,18 @@ namespace Android.Media
 
         public void Resume() => clock.Start();
 
-        /// <summary>Ends the recording and writes the audio file, as long as the time recorded.</summary>
+        /// <summary>
+        /// Ends the recording and writes the audio file, as long as the time recorded. As on a phone, a stop before
+        /// any audio has arrived (within 10 ms of the start) throws.
+        /// </summary>
         public void Stop()
         {
             clock.Stop();
+            if (prepared && clock.ElapsedMilliseconds < 10)
+            {
+                prepared = false;
+                throw new InvalidOperationException("MediaRecorder: stop failed, no audio data received");
+            }
             if (prepared)
             {
                 AudioFile.Write(outputFile, sampleRate, channels, clock.ElapsedMilliseconds);

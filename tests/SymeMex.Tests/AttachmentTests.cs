@@ -78,5 +78,22 @@ namespace SymeMex.Tests
             Assert.Contains("q6: [file]" + Path.GetFileName(recording) + "[/file]\r\n", SurveyPhone.Responses);
             phone.Stop();
         }
+
+        [Fact]
+        public void RecorderThatFailsToStopOrToStartIsNotLeftRecording()
+        {
+            TestDevice.Reset();
+            var audio = new SymeMex.Platform.Droid.AudioService();
+
+            // Stopped at once, before any audio arrived.
+            Assert.True(audio.RecordStart());
+            audio.RecordFinish();
+            Assert.False(audio.IsRecording);
+
+            // Resumed into a folder that is gone.
+            audio.SetFilePath(Path.Combine(TestDevice.DataFolder, "gone", "extra.m4a"));
+            Assert.False(audio.RecordResumeAt(0));
+            Assert.False(audio.IsRecording);
+        }
     }
 }

@@ -171,6 +171,8 @@ namespace SymeMex.Platform.Droid
         {
             if (false == _playerInitialised)
             {
+                // A player left from UnitialisePlayer or a failed Prepare is released first.
+                PlayerUnitialise();
                 player = new MediaPlayer();
                 // The completion handler is attached once for each new MediaPlayer.
                 // PlayerUnitialise disposes the player, so a later call subscribes a fresh
@@ -429,8 +431,16 @@ namespace SymeMex.Platform.Droid
             if ((null != recorder) && _recording)
             {
                 // The recorder is released after every finish, so the next RecordStart creates a
-                // new one with a new error listener.
-                recorder.Stop();
+                // new one with a new error listener. Stop throws when no audio has arrived yet (a
+                // stop right after the start); the recorder is released all the same.
+                try
+                {
+                    recorder.Stop();
+                }
+                catch (Exception e)
+                {
+                    DrabeTor.Error("Exception stopping recording", e, "RecordFinish", "Platform/AudioService.cs");
+                }
 
                 if (null != recorder)
                 {
@@ -463,19 +473,22 @@ namespace SymeMex.Platform.Droid
         public double GetFileDuration()
         {
             double fileLength = 0D;
+            MediaMetadataRetriever mmr = new MediaMetadataRetriever();
 
             try
             {
                 // Duration metadata is in milliseconds. A missing path or a bad file is logged and
                 // returns 0.
-                MediaMetadataRetriever mmr = new MediaMetadataRetriever();
                 mmr.SetDataSource(_audioFilePath.Path);
                 fileLength = Convert.ToDouble(mmr.ExtractMetadata(MetadataKey.Duration));
-                mmr.Release();
             }
             catch (Exception e)
             {
                 DrabeTor.Error("Exception getting file duration ", e, "GetFileDuration", "Platform/AudioService.cs");
+            }
+            finally
+            {
+                mmr.Release();
             }
 
             return fileLength;
@@ -495,8 +508,8 @@ namespace SymeMex.Platform.Droid
                 if (remainingTime > 0)
                 {
                     resumeOK = RecordStart(true);
-                    //start recording again
-                    _recording = true;
+                    //start recording again, if the recorder started
+                    _recording = resumeOK;
                     _isRecordingPaused = false;
 
                     Console.WriteLine("ResumeRecording: Resuming for " + remainingTime.ToString() + " seconds");
@@ -526,6 +539,8 @@ namespace SymeMex.Platform.Droid
 
             if (null != player)
             {
+                player.Completion -= Locator.Microphone.PlayerCompletion;
+                player.Release();
                 player.Dispose();
                 player = null;
             }
