@@ -91,6 +91,22 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void WebViewRendererGivenANewElementKeepsThePageBridge()
+        {
+            TestDevice.Reset();
+            var renderer = new SymeMex.UI.HybridWebViewRenderer();
+            renderer.SetElement(new SymeMex.UI.HybridWebView());
+            var element = new SymeMex.UI.HybridWebView();
+            string called = null;
+            element.RegisterAction(data => called = data);
+
+            renderer.SetElement(element);
+            renderer.Control.CallJavascriptInterface("jsBridge", "invokeAction", "next");
+
+            Assert.Equal("next", called);
+        }
+
+        [Fact]
         public void BackOnAnUntouchedFirstPageLeavesWithoutAskingOtherwiseAsks()
         {
             var phone = SurveyPhone.Start(SurveyPhone.Survey.Replace("siteid: yes\n", ""));

@@ -49,6 +49,7 @@ namespace SymeMex.UI
         {
             RunJavaScriptRequested = null;
             LoadHtmlRequested = null;
+            ReloadRequested = null;
             action = null;
         }
 

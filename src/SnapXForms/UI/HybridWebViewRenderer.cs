@@ -143,6 +143,9 @@ namespace SymeMex.UI
                 Control.RemoveJavascriptInterface("jsBridge");
                 e.OldElement.Cleanup();
                 Unbind(e.OldElement);
+                // A new element shown in the same native view gets the bridge back.
+                if (e.NewElement != null)
+                    Control.AddJavascriptInterface(new JSBridge(this), "jsBridge");
             }
             Bind();
         }
