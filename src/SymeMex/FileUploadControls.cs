@@ -59,8 +59,8 @@ namespace SymeMex
         /// <summary>
         /// Button ids look like action_type_[size_]name. For example, "fileupload_photo_medium_q1"
         /// gives Upload, Photo, Medium, name "q1" and id "q1_1". With fewer than three pieces, the
-        /// defaults remain and id and name stay empty. An unknown action or type falls back to
-        /// Upload or Photo.
+        /// defaults remain and id and name stay empty; a photo id that ends with its size gives an
+        /// empty name. An unknown action or type falls back to Upload or Photo.
         /// </summary>
         public static void ParseUploadClass(string selection, out MediaClickOptions action, out UploadType type, out string id, out string name, out ImageSize imageSize)
         {
@@ -84,7 +84,7 @@ namespace SymeMex
                 {
                     if (Enum.TryParse<ImageSize>(pieces[2], true, out imageSize))
                     {
-                        name = pieces[3];
+                        name = pieces.Length > 3 ? pieces[3] : string.Empty;
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace SymeMex
                         url += "oLabel.setAttribute('id', '" + EscapeJsString(name) + "_info_label'); } ";
                         url += "oLabel.innerHTML = '&nbsp;File attached'; ";
                         url += "if (insertLabel == true) { ";
-                        url += "oLabel.setAttribute('for', button); ";
+                        url += "oLabel.setAttribute('for', button.id); ";
                         url += "parent.insertBefore(oLabel, button.nextSibling); }";
                         break;
                 }

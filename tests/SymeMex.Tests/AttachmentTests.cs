@@ -43,6 +43,14 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void PhotoButtonIdEndingInItsSizeGivesThatSizeAndAnEmptyName()
+        {
+            FileSelection.ParseUploadClass("fileupload_photo_large", out _, out _, out _, out string name, out ImageSize size);
+
+            Assert.Equal((ImageSize.Large, ""), (size, name));
+        }
+
+        [Fact]
         public void SavedSignatureIsAttachedAndClearingItRemovesItsFile()
         {
             var phone = SurveyPhone.Start();
