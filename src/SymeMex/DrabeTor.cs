@@ -13,10 +13,10 @@ namespace SymeMex
     public static class DrabeTor
     {
         /// <summary>
-        /// Debug and Trace write only when this is true; Debug also writes when verbose logging is
-        /// on.
+        /// Debug and Trace write only when this is true, that is when a debugger is attached at
+        /// start; Debug also writes when verbose logging is on.
         /// </summary>
-        static private bool _isDebugging;
+        static private bool _isDebugging = Debugger.IsAttached;
 
 
         /// <summary>

@@ -15,11 +15,16 @@ namespace SymeMex
         {
             get
             {
-                if (_Instance == null)
-                    _Instance = new ImplDrabeTor();
-                return _Instance;
+                // Locked so two threads logging first at once share one logger and writer thread.
+                lock (instanceLock)
+                {
+                    if (_Instance == null)
+                        _Instance = new ImplDrabeTor();
+                    return _Instance;
+                }
             }
         }
+        private static readonly object instanceLock = new object();
         private String Folder = string.Empty;
         private IList strMessages = new ArrayList();
         /// <summary>
