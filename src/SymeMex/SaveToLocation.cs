@@ -53,7 +53,7 @@ namespace SymeMex
                     }
                     if (!bOK)
                     {
-                        strFolder = Android.OS.Environment.GetExternalStoragePublicDirectory("DIRECTORY_PICTURES").Path;
+                        strFolder = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).Path;
                         bOK = LocationFound(strFolder);
                     }
                 }
@@ -155,7 +155,7 @@ namespace SymeMex
                             strFolder = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "My Documents");
                             if (!System.IO.Directory.Exists(strFolder))
                             {
-                                strFolder = Android.OS.Environment.GetExternalStoragePublicDirectory("DIRECTORY_PICTURES").Path;
+                                strFolder = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).Path;
                             }
                         }
                     }
