@@ -43,6 +43,14 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void PhotoButtonIdEndingInItsSizeGivesThatSizeAndAnEmptyName()
+        {
+            FileSelection.ParseUploadClass("fileupload_photo_large", out _, out _, out _, out string name, out ImageSize size);
+
+            Assert.Equal((ImageSize.Large, ""), (size, name));
+        }
+
+        [Fact]
         public void SavedSignatureIsAttachedAndClearingItRemovesItsFile()
         {
             var phone = SurveyPhone.Start();
@@ -77,6 +85,23 @@ namespace SymeMex.Tests
             Assert.EndsWith(".m4a", recording);
             Assert.Contains("q6: [file]" + Path.GetFileName(recording) + "[/file]\r\n", SurveyPhone.Responses);
             phone.Stop();
+        }
+
+        [Fact]
+        public void RecorderThatFailsToStopOrToStartIsNotLeftRecording()
+        {
+            TestDevice.Reset();
+            var audio = new SymeMex.Platform.Droid.AudioService();
+
+            // Stopped at once, before any audio arrived.
+            Assert.True(audio.RecordStart());
+            audio.RecordFinish();
+            Assert.False(audio.IsRecording);
+
+            // Resumed into a folder that is gone.
+            audio.SetFilePath(Path.Combine(TestDevice.DataFolder, "gone", "extra.m4a"));
+            Assert.False(audio.RecordResumeAt(0));
+            Assert.False(audio.IsRecording);
         }
     }
 }
