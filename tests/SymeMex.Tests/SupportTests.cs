@@ -69,6 +69,21 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void LeavingThePageWhileTheUploadRunsKeepsItsData()
+        {
+            var big = new byte[3 * FileChunking.CHUNK_SIZE];
+            new Random(2).NextBytes(big);
+            OpenRefNumber(big);
+            phone.IdleTimeout = TimeSpan.FromSeconds(0.5);
+            phone.Command("type txtRefNumber 12345");
+            phone.Command("tap Upload");
+
+            phone.Command("back");
+
+            LoginTests.WaitUntil(() => File.Exists(Path.Combine(serverData, "SupportUpload", "12345.zip")), 30);
+        }
+
+        [Fact]
         public void UnknownUsedAndEmptyReferenceNumbersAreRefusedWithTheirMessages()
         {
             OpenRefNumber();

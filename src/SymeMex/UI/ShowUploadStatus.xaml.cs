@@ -54,16 +54,14 @@ namespace SymeMex.UI
 
         protected override void OnDisappearing()
         {
-            // Only a finished or failed upload is reset, so leaving the page mid-upload keeps its
-            // status.
+            // Only a finished or failed upload is reset, and only then is its temporary file
+            // removed and its path cleared, so leaving the page mid-upload keeps its status and data.
             if(Locator.UploadViewModel.UploadStatus == SupportUploadShared.UploadStatus.UploadCompleted || Locator.UploadViewModel.UploadStatus == SupportUploadShared.UploadStatus.UploadFailed)
             {
                 Locator.UploadViewModel.UploadStatus = SupportUploadShared.UploadStatus.UploadNotStarted;
+                Locator.UploadViewModel.RemoveUploadFile();
+                Locator.UploadViewModel.UploadFilePath = string.Empty;
             }
-            // The temporary file is removed and its path cleared on every exit, even while an
-            // upload is still running.
-            Locator.UploadViewModel.RemoveUploadFile();
-            Locator.UploadViewModel.UploadFilePath = string.Empty;
         }
 
         void OnCancelButtonClicked(object sender, EventArgs e)
