@@ -4,6 +4,7 @@ using System.Text;
 using CyveNex;
 using Microsoft.AspNetCore.Builder;
 using SolvaTix;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Res = SymeMex.Localisation.Resources;
 
@@ -104,6 +105,45 @@ namespace SymeMex.Tests
             Assert.Contains("q1: Ann", plain);
             LoginTests.WaitUntil(() => StatsFile.Read().Any(s => s.Type == StatType.Uploaded && s.User == "bob" && s.SurveyName == "Customer survey" && s.Count == 1), 10);
             Assert.Empty(Directory.GetFiles(FolderHelper.ResponsesFolder));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CancelledSyncEndsItsWorkWithoutReportingItComplete(bool midStep)
+        {
+            LoginTests.SetServer(phone, server);
+            LoginTests.LogIn(phone, "secret");
+            var sync = Utils.Locator.Sync;
+            bool completed = false, ended = false;
+            sync.SyncCompleted += (s, e) => completed = true;
+            sync.WorkEnded += (s, e) => ended = true;
+            sync.PropertyChanged += (s, e) => { if (midStep ? sync.SyncLabelText == Res.SyncLabelEncryptionKey : sync.IsSyncRunning) sync.CancelCommand.Execute(null); };
+
+            Sync(Res.ButtonTextSynchronise);
+
+            LoginTests.WaitUntil(() => ended, 15);
+            Assert.False(completed);
+        }
+
+        [Fact]
+        public void SyncStartedAfterACancelIsTheOnlyOneToEndItsWork()
+        {
+            LoginTests.SetServer(phone, server);
+            LoginTests.LogIn(phone, "secret");
+            server.StopAsync().Wait();
+            var sync = Utils.Locator.Sync;
+            int ended = 0;
+            sync.WorkEnded += (s, e) => ended++;
+            Task first = null, second = null;
+            UiThread.Invoke(() => first = sync.Sync());
+            Thread.Sleep(2000);
+            UiThread.Invoke(() => { sync.CancelCommand.Execute(null); second = sync.Sync(); });
+
+            Task.WaitAll(first, second);
+
+            phone.Command("screen");
+            Assert.Equal(1, ended);
         }
 
         [Fact]

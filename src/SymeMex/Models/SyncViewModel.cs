@@ -400,13 +400,18 @@ namespace SymeMex.Models
                         await Task.Run(() => SurveyUpdateService.DownloadSurveys(token), token);
                 }
 
-                // Raised even after a cancellation, as long as no error was reported.
-                if (!SyncHasError)
+                // Raised only when no error was reported and the run was not cancelled.
+                if (!SyncHasError && !token.IsCancellationRequested)
                     RaiseSyncCompletedEvent();
 
                 // Keeps the running state visible for 7 seconds after the work so the result label
                 // can be read before WorkEnded fires.
                 await Task.Run(() => Task.Delay(7000).Wait());
+
+                // A run cancelled and followed by a newer one leaves the work, the flags and the
+                // auto-sync to that run.
+                if (TokenSource.Token != token)
+                    return;
 
                 RaiseWorkEndedEvent();
 
@@ -447,12 +452,17 @@ namespace SymeMex.Models
                     if (!token.IsCancellationRequested)
                         RaiseStartAutoSyncEvent();
                 }
-            } catch
+            } catch (Exception ex)
             {
-                // Any unexpected failure resets the running flags so the commands become usable
-                // again. The exception itself is discarded without logging.
+                // Any unexpected failure, a cancelled step among them, is logged; unless a newer run
+                // has taken over, the running flags are reset so the commands become usable again
+                // and the work ends.
+                DrabeTor.Error("Exception whilst syncing", ex);
+                if (TokenSource.Token != token)
+                    return;
                 IsAutoSyncTimerRunning = false;
                 IsSyncRunning = false;
+                RaiseWorkEndedEvent();
             }
         }
 
@@ -480,7 +490,8 @@ namespace SymeMex.Models
                 if (TokenSource != null)
                 {
                     // The flags are cleared immediately, before the cancelled tasks actually stop.
-                    // A new sync can therefore start while the old steps are still unwinding.
+                    // A new sync can therefore start while the old steps are still unwinding; the
+                    // old run then leaves the flags to the new one.
                     TokenSource.Cancel();
                     IsSyncRunning = false;
                     IsAutoSyncTimerRunning = false;
