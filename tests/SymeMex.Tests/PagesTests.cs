@@ -118,6 +118,10 @@ namespace SymeMex.Tests
             Assert.Contains("[entry txtSyncBattery] 30", screen);
             Assert.Contains("[switch swEnableAppTimeout] off", screen);
             Assert.Contains("[editor txtSubmitMessage] Thanks, Bob!", screen);
+            phone.Command("tap Default");
+            phone.Command("tap saveButton");
+            phone.Command("tap buttonSettings");
+            Assert.Contains("[editor txtSubmitMessage] Thanks, Bob!", phone.Command("tap Custom"));
         }
 
         [Fact]

@@ -534,7 +534,10 @@ namespace SymeMex.Models
             Settings.Instance.AutoSubmitLast = AutoSubmitLast;
             Settings.Instance.AutoSubmitTime = int.Parse(AutoSubmitTime);
             Settings.Instance.SubmitMessageType = SubmitMessageType;
-            Settings.Instance.SubmitMessage = SubmitMessage;
+            // Only a custom message is stored, so the default or empty text shown for the other
+            // types does not overwrite the saved custom one.
+            if (SubmitMessageType == SymeMex.SubmitMessage.eCustom)
+                Settings.Instance.SubmitMessage = SubmitMessage;
             Settings.Instance.TimeoutMessageTime = int.Parse(TimeoutMessageTime);
             Settings.Instance.TimeoutMessage = TimeoutMessage;
             Settings.Instance.Save();
