@@ -136,6 +136,18 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void YesNoAlertGivesTheAnswerOnceItIsGiven()
+        {
+            LoggedIn();
+            Task<bool> answer = null;
+            Xamarin.Forms.Platform.Android.UiThread.Invoke(() => answer = SymeMex.UI.MessageBox.ShowMessageYesNoAsync("Go on?", null, null));
+
+            phone.Command("answer Yes");
+
+            Assert.True(answer.Wait(5000) && answer.Result);
+        }
+
+        [Fact]
         public void HelpAndAboutShowTheirPages()
         {
             LoggedIn();

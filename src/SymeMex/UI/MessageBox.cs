@@ -48,22 +48,22 @@ namespace SymeMex.UI
 
         public static void ShowErrorMessage(string strMessage)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, "", String.Empty, null, null).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, "", String.Empty, null, null);
         }
 
         public static void ShowMessageWithYesNo(string strMessage, Action okfunction, Action cancelfunction = null)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, "Yes", "No", okfunction, cancelfunction).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, "Yes", "No", okfunction, cancelfunction);
         }
 
         public static void ShowMessageWithCustomButtons(string strMessage, string okButtonText, string cancelButtonText, Action okfunction, Action cancelfunction)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, okButtonText, cancelButtonText, okfunction, cancelfunction).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, okButtonText, cancelButtonText, okfunction, cancelfunction);
         }
 
         public static void ShowMessageWithCancel(string strMessage, Action okfunction, Action cancelfunction)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, "OK", "Cancel", okfunction, cancelfunction).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, "OK", "Cancel", okfunction, cancelfunction);
         }
 
         /// <summary>
@@ -72,25 +72,27 @@ namespace SymeMex.UI
         /// </summary>
         public static void ShowMessage(string strMessage)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, null, null).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, null, null);
         }
 
         public static void ShowMessage(string strMessage, Action okfunction)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, okfunction, null).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, okfunction, null);
         }
         public static void ShowErrorMessage(string strMessage, Action okfunction)
         {
-            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, okfunction, null).Result.ToString();
+            ShowMessageWithButtonsAndFunctions(strMessage, Resources.ButtonTextOk, String.Empty, okfunction, null);
         }
 
         /// <summary>
         /// An empty or null OK label falls back to the localised OK text. An empty or null cancel
-        /// label shows a one-button alert, where the cancel action never runs.
+        /// label shows a one-button alert, where the cancel action never runs. The task ends with
+        /// the user's answer; the void helpers above do not wait for it.
         /// </summary>
         private static async Task<bool> ShowMessageWithButtonsAndFunctions(string strMessage, string okButtonLabel, string cancelButtonLabel, Action okfunction, Action cancelfunction)
         {
             bool result = false;
+            var answered = new TaskCompletionSource<bool>();
 
             if (string.IsNullOrEmpty(strMessage))
             {
@@ -115,6 +117,7 @@ namespace SymeMex.UI
                     // is awaited first.
                     okfunction?.Invoke();
                     result = true;
+                    answered.SetResult(result);
                 });
             }
             else
@@ -132,10 +135,11 @@ namespace SymeMex.UI
                     {
                         cancelfunction?.Invoke();
                     }
+                    answered.SetResult(result);
                 });
             }
 
-            return result;
+            return await answered.Task;
         }
     }
 }
