@@ -43,6 +43,24 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void PhotoThatCannotBeTakenLeavesThePageUsable()
+        {
+            var phone = SurveyPhone.Start();
+            SurveyPhone.ToPageTwo(phone);
+            phone.Command("tap Add photo");
+            Plugin.Media.CrossMedia.CameraAvailable = false;
+            try
+            {
+                Assert.DoesNotContain("Please Wait", phone.Command("answer Take A Photo"));
+            }
+            finally
+            {
+                Plugin.Media.CrossMedia.CameraAvailable = true;
+                phone.Stop();
+            }
+        }
+
+        [Fact]
         public void SavedSignatureIsAttachedAndClearingItRemovesItsFile()
         {
             var phone = SurveyPhone.Start();

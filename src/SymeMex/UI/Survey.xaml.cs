@@ -306,6 +306,7 @@ namespace SymeMex.UI
      } catch (Exception ex)
      {
       DrabeTor.Error("Exception taking photo", ex);
+      PleaseWaitMessage.IsVisible = false;
      }
      break;
     case SourceType.ImageLibrary:
@@ -322,6 +323,7 @@ namespace SymeMex.UI
      catch (Exception e)
      {
       DrabeTor.Error("Exception selecting photo", e);
+      PleaseWaitMessage.IsVisible = false;
      }
      break;
     case SourceType.Microphone:
