@@ -84,6 +84,16 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void ReferenceNumberFieldCanBeClearedToNull()
+        {
+            var entry = new Xamarin.Forms.Entry { Text = "12345", Behaviors = { new SymeMex.UI.EntryLengthValidatorBehavior { MaxLength = 10 } } };
+
+            entry.Text = null;
+
+            Assert.Null(entry.Text);
+        }
+
+        [Fact]
         public void UnknownUsedAndEmptyReferenceNumbersAreRefusedWithTheirMessages()
         {
             OpenRefNumber();

@@ -43,8 +43,9 @@ namespace SymeMex.UI
 		{
 			Entry entry = sender as Entry;
 			var text = entry.Text;
-			// MaxLength defaults to 0, so an unset rule empties the field.
-			if (text.Length > MaxLength)
+			// MaxLength defaults to 0, so an unset rule empties the field. A field cleared to null
+			// has nothing to trim.
+			if (text != null && text.Length > MaxLength)
 			{
 				// Only the last character is cut, but setting Text raises TextChanged again. A
 				// paste of 13 characters into a limit of 10 is trimmed over three passes down to
