@@ -80,6 +80,18 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void LoginCanBeCancelledWhileItRuns()
+        {
+            phone.Start(TestDevice.Reset());
+            var login = SolvaTix.Utils.Locator.Login;
+            bool cancellable = false;
+
+            Xamarin.Forms.Platform.Android.UiThread.Invoke(() => { login.Login(); cancellable = login.CancelCommand.CanExecute(null); });
+
+            Assert.True(cancellable);
+        }
+
+        [Fact]
         public void SetUrlRefusesAnEmptyAddressAndSavesTheServicePath()
         {
             phone.Start(TestDevice.Reset());

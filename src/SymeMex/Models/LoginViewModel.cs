@@ -144,12 +144,10 @@ namespace SymeMex.Models
             }).ContinueWith(t =>
             {
                 // Runs whether the login task completes or faults, so WorkEnded always pairs with
-                // WorkStarted.
+                // WorkStarted. Until then the login counts as running and can be cancelled.
+                IsLoginRunning = false;
                 RaiseWorkEndedEvent();
             },TaskScheduler.FromCurrentSynchronizationContext());
-
-            // Reached as soon as the task is queued, not when the login finishes.
-            IsLoginRunning = false;
         }
 
         
