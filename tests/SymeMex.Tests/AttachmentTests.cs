@@ -78,6 +78,24 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void PlaybackSliderRaisesOneTouchPerGestureAfterRepeatedLayouts()
+        {
+            TestDevice.Reset();
+            var slider = new SymeMex.UI.Slider();
+            var renderer = new SymeMex.UI.SliderRenderer(Android.App.Application.Context);
+            renderer.SetElement(slider);
+            renderer.Layout(0, 0, 100, 10);
+            renderer.Layout(0, 0, 200, 10);
+            int touches = 0;
+            slider.TouchDown += (s, e) => touches++;
+
+            var startTracking = typeof(Android.Widget.SeekBar).GetField("StartTrackingTouch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((EventHandler<Android.Widget.SeekBar.StartTrackingTouchEventArgs>)startTracking.GetValue(renderer.Control))(renderer.Control, null);
+
+            Assert.Equal(1, touches);
+        }
+
+        [Fact]
         public void RecordingOnTheMicrophonePageIsAttachedWithItsLength()
         {
             var phone = SurveyPhone.Start();

@@ -84,9 +84,11 @@ namespace SymeMex.UI
         {
         public SliderRenderer(Context context) : base(context) { }
 
+        Android.Widget.SeekBar hookedSeekBar;
+
         /// <summary>
-        /// Handlers are added on every layout pass and never removed, so a single touch or drag may
-        /// raise the slider events more than once.
+        /// Handlers are added once for each native seek bar, on the first layout pass that finds it,
+        /// so a touch or drag raises the slider events once.
         /// </summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
             {
@@ -94,9 +96,9 @@ namespace SymeMex.UI
 
             var slider = (Slider) Element;
 
-            if (Control != null)
+            if (Control != null && Control != hookedSeekBar)
                 {
-                var seekBar = Control;
+                var seekBar = hookedSeekBar = Control;
 
                 seekBar.StartTrackingTouch += (sender, args) =>
                     {
