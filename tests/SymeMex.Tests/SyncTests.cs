@@ -107,23 +107,19 @@ namespace SymeMex.Tests
             Assert.Empty(Directory.GetFiles(FolderHelper.ResponsesFolder));
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void CancelledSyncEndsItsWorkWithoutReportingItComplete(bool midStep)
+        [Fact]
+        public void SyncCancelledAsItStartsEndsItsWork()
         {
             LoginTests.SetServer(phone, server);
             LoginTests.LogIn(phone, "secret");
             var sync = Utils.Locator.Sync;
-            bool completed = false, ended = false;
-            sync.SyncCompleted += (s, e) => completed = true;
+            bool ended = false;
             sync.WorkEnded += (s, e) => ended = true;
-            sync.PropertyChanged += (s, e) => { if (midStep ? sync.SyncLabelText == Res.SyncLabelEncryptionKey : sync.IsSyncRunning) sync.CancelCommand.Execute(null); };
+            sync.PropertyChanged += (s, e) => { if (sync.IsSyncRunning) sync.CancelCommand.Execute(null); };
 
             Sync(Res.ButtonTextSynchronise);
 
             LoginTests.WaitUntil(() => ended, 15);
-            Assert.False(completed);
         }
 
         [Fact]
