@@ -250,7 +250,8 @@ namespace SymeMex.UI
    }
    catch (Exception e)
    {
-    DrabeTor.Info("Exception whilst starting Survey: " + e.Message);
+    DrabeTor.Error("Exception whilst starting Survey", e);
+    ErrorSurvey(this, EventArgs.Empty);
    }            
   }
   
@@ -302,6 +303,11 @@ namespace SymeMex.UI
       {
        AttachFile(file.Path);
       }
+      else
+      {
+       Locator.Survey.MediaData = null;
+       StartTimer();
+      }
       PleaseWaitMessage.IsVisible = false;
      } catch (Exception ex)
      {
@@ -317,6 +323,11 @@ namespace SymeMex.UI
       if (file != null && !string.IsNullOrWhiteSpace(file.Path))
       {
        AttachFile(file.Path);
+      }
+      else
+      {
+       Locator.Survey.MediaData = null;
+       StartTimer();
       }
       PleaseWaitMessage.IsVisible = false;
      }
@@ -372,7 +383,7 @@ namespace SymeMex.UI
    }
    catch (Exception e)
    {
-    Console.WriteLine("Exception caught in SelectPicture ", e);
+    DrabeTor.Error("Exception caught in SelectPicture", e);
    }
   }
   private void AttachFile(string path)
@@ -503,7 +514,7 @@ namespace SymeMex.UI
   {
    // Saves when recording or when a file path is set; the recording is stored under RecordingVar,
    // replacing any earlier entry.
-   if (Locator.Microphone.IsRecordingAudio || Locator.Microphone.FilePath != null)
+   if (Locator.Microphone.IsRecordingAudio || !string.IsNullOrEmpty(Locator.Microphone.FilePath))
    {
     Locator.Microphone.StopRecordingAndSave ();
     if (Locator.Survey.Attachments == null)
