@@ -90,19 +90,20 @@ namespace SymeMex.Models
         /// </summary>
         private void CheckDateTimeLimits(bool changedDateFrom = false)
         {
-            // The date that was just changed is reset to today, not the other date.
-            // UpdateDateLimits is raised either way so the view can refresh its pickers.
+            // The date that was just changed is reset to today, not the other date, or to the other
+            // date where today would still leave the range reversed. UpdateDateLimits is raised
+            // either way so the view can refresh its pickers.
             if (_dateFrom > _dateTo)
             {
                 if (changedDateFrom)
                 {
                     MessageBox.ShowErrorMessage(Resources.StatsDateToError);
-                    _dateFrom = DateTime.Today;
+                    _dateFrom = DateTime.Today > _dateTo ? _dateTo : DateTime.Today;
                 }
                 else
                 {
                     MessageBox.ShowErrorMessage(Resources.StatsDateFromError);
-                    _dateTo = DateTime.Today;
+                    _dateTo = DateTime.Today < _dateFrom ? _dateFrom : DateTime.Today;
                 }
             }
             RaiseEvent(UpdateDateLimits);
@@ -207,14 +208,14 @@ namespace SymeMex.Models
                             }
                         }
 
-                        Dictionary<string, StatSummary> dctSummaryData = new Dictionary<string, StatSummary>();
+                        Dictionary<(string, string), StatSummary> dctSummaryData = new Dictionary<(string, string), StatSummary>();
                         foreach (Statistic item in lstData)
                         {
-                            // The key is the user name joined directly to the survey name, so
-                            // different pairs that join to the same text are merged into one row.
-                            if (!dctSummaryData.ContainsKey(item.User + item.SurveyName))
+                            // The key is the pair of user name and survey name, so each pair gets
+                            // its own row.
+                            if (!dctSummaryData.ContainsKey((item.User, item.SurveyName)))
                             {
-                                dctSummaryData.Add(item.User + item.SurveyName, new StatSummary()
+                                dctSummaryData.Add((item.User, item.SurveyName), new StatSummary()
                                 {
                                     User = item.User,
                                     SurveyName = item.SurveyName,
@@ -225,8 +226,8 @@ namespace SymeMex.Models
 
                             // Each entry adds its Count to the completed or the uploaded total,
                             // depending on its type. Entries of any other type add nothing.
-                            dctSummaryData[item.User + item.SurveyName].CompletedCount += item.Type == StatType.Completed ? item.Count : 0;
-                            dctSummaryData[item.User + item.SurveyName].UploadedCount += item.Type == StatType.Uploaded ? item.Count : 0;
+                            dctSummaryData[(item.User, item.SurveyName)].CompletedCount += item.Type == StatType.Completed ? item.Count : 0;
+                            dctSummaryData[(item.User, item.SurveyName)].UploadedCount += item.Type == StatType.Uploaded ? item.Count : 0;
                         }
 
                         SummaryViewList = dctSummaryData.Select(kvp => kvp.Value).ToList();
