@@ -214,14 +214,13 @@ namespace SymeMex.UI
                         "   App timeout enabled: " + Settings.Instance.EnableAppTimeout.ToString() + "\n" +
                         "   Showing Login TimeOut page: " + ShowingLoginPage.ToString());
 
-            // Shows the login overlay when no user is logged in, or when all timeout rules hold:
-            // RememberMe and DemoMode are both off, at least 60 seconds passed since OnSleep, app
-            // timeout is enabled and a login page is not already showing. Example: slept at 1000
-            // s, resumed at 1075 s, elapsed 75, so the overlay appears.
-            if ((!UsersData.Instance.IsLoggedIn()) ||
+            // Unless a login page is already showing, shows the login overlay when no user is
+            // logged in, or when all timeout rules hold: RememberMe and DemoMode are both off, at
+            // least 60 seconds passed since OnSleep and app timeout is enabled. Example: slept at
+            // 1000 s, resumed at 1075 s, elapsed 75, so the overlay appears.
+            if (!ShowingLoginPage && ((!UsersData.Instance.IsLoggedIn()) ||
                 (!Settings.Instance.RememberMe && !Settings.Instance.DemoMode &&
-                ((System.Environment.TickCount / 1000 - TickCount) >= 60) && Settings.Instance.EnableAppTimeout
-                && !ShowingLoginPage))
+                ((System.Environment.TickCount / 1000 - TickCount) >= 60) && Settings.Instance.EnableAppTimeout)))
             {
                 DrabeTor.Info("All conditions met. Showing Login Appear page.");
                 NavigationPage.Navigation.PushModalAsync(new LoginAppear());
