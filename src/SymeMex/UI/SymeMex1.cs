@@ -158,9 +158,9 @@ namespace SymeMex.UI
                 _layout.OpenDrawer((int)GravityFlags.Left);
                 }
 
-            // This step runs even when the drawer has just opened. Pages that are not of type Base
+            // This step runs only when the drawer did not open. Pages that are not of type Base
             // get no back action.
-            if (basePage != null)
+            else if (basePage != null)
                 {
                 // A custom back action runs only when the page enables the override and sets the
                 // action. Otherwise the current page is popped.
