@@ -31,9 +31,11 @@ namespace SymeMex.UI
         {
             this.eDrawState = DrawState.Tick;
 
-            // The tick appears after 800 ms, one full spin turn; a state change during that wait
-            // does not cancel it.
+            // The tick appears after 800 ms, one full spin turn, unless the state changed during
+            // that wait.
             await Task.Delay(800);
+            if (this.eDrawState != DrawState.Tick)
+                return;
 
             this.Opacity = 1;
             this.imgSpinner.Source   = "SyncTickIcon.png";
