@@ -51,6 +51,24 @@ namespace SymeMex.Tests
         }
 
         [Fact]
+        public void PhotoThatCannotBeTakenLeavesThePageUsable()
+        {
+            var phone = SurveyPhone.Start();
+            SurveyPhone.ToPageTwo(phone);
+            phone.Command("tap Add photo");
+            Plugin.Media.CrossMedia.CameraAvailable = false;
+            try
+            {
+                Assert.DoesNotContain("Please Wait", phone.Command("answer Take A Photo"));
+            }
+            finally
+            {
+                Plugin.Media.CrossMedia.CameraAvailable = true;
+                phone.Stop();
+            }
+        }
+
+        [Fact]
         public void SavedSignatureIsAttachedAndClearingItRemovesItsFile()
         {
             var phone = SurveyPhone.Start();
@@ -65,6 +83,24 @@ namespace SymeMex.Tests
             phone.Command("submit");
             Assert.Contains("q5: \r\n", SurveyPhone.Responses);
             phone.Stop();
+        }
+
+        [Fact]
+        public void PlaybackSliderRaisesOneTouchPerGestureAfterRepeatedLayouts()
+        {
+            TestDevice.Reset();
+            var slider = new SymeMex.UI.Slider();
+            var renderer = new SymeMex.UI.SliderRenderer(Android.App.Application.Context);
+            renderer.SetElement(slider);
+            renderer.Layout(0, 0, 100, 10);
+            renderer.Layout(0, 0, 200, 10);
+            int touches = 0;
+            slider.TouchDown += (s, e) => touches++;
+
+            var startTracking = typeof(Android.Widget.SeekBar).GetField("StartTrackingTouch", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((EventHandler<Android.Widget.SeekBar.StartTrackingTouchEventArgs>)startTracking.GetValue(renderer.Control))(renderer.Control, null);
+
+            Assert.Equal(1, touches);
         }
 
         [Fact]

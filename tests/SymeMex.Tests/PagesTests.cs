@@ -118,6 +118,10 @@ namespace SymeMex.Tests
             Assert.Contains("[entry txtSyncBattery] 30", screen);
             Assert.Contains("[switch swEnableAppTimeout] off", screen);
             Assert.Contains("[editor txtSubmitMessage] Thanks, Bob!", screen);
+            phone.Command("tap Default");
+            phone.Command("tap saveButton");
+            phone.Command("tap buttonSettings");
+            Assert.Contains("[editor txtSubmitMessage] Thanks, Bob!", phone.Command("tap Custom"));
         }
 
         [Fact]
@@ -129,6 +133,18 @@ namespace SymeMex.Tests
             phone.Command("type txtSubmitMessage  ");
 
             Assert.Contains(Localisation.Resources.SettingsSubmitMessageError, phone.Command("tap saveButton"));
+        }
+
+        [Fact]
+        public void YesNoAlertGivesTheAnswerOnceItIsGiven()
+        {
+            LoggedIn();
+            Task<bool> answer = null;
+            Xamarin.Forms.Platform.Android.UiThread.Invoke(() => answer = SymeMex.UI.MessageBox.ShowMessageYesNoAsync("Go on?", null, null));
+
+            phone.Command("answer Yes");
+
+            Assert.True(answer.Wait(5000) && answer.Result);
         }
 
         [Fact]

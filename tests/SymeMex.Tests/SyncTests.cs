@@ -4,6 +4,7 @@ using System.Text;
 using CyveNex;
 using Microsoft.AspNetCore.Builder;
 using SolvaTix;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using Res = SymeMex.Localisation.Resources;
 
@@ -134,6 +135,41 @@ namespace SymeMex.Tests
             Sync("Synchronise");
             LoginTests.WaitUntil(() => !File.Exists(Path.Combine(FolderHelper.SurveyFolder, "S1", "S1.msf")), 20);
             Assert.Single(Directory.GetFiles(FolderHelper.ResponsesFolder, "*" + again + "*.zip"));
+        }
+
+        [Fact]
+        public void SyncCancelledAsItStartsEndsItsWork()
+        {
+            LoginTests.SetServer(phone, server);
+            LoginTests.LogIn(phone, "secret");
+            var sync = Utils.Locator.Sync;
+            bool ended = false;
+            sync.WorkEnded += (s, e) => ended = true;
+            sync.PropertyChanged += (s, e) => { if (sync.IsSyncRunning) sync.CancelCommand.Execute(null); };
+
+            Sync(Res.ButtonTextSynchronise);
+
+            LoginTests.WaitUntil(() => ended, 15);
+        }
+
+        [Fact]
+        public void SyncStartedAfterACancelIsTheOnlyOneToEndItsWork()
+        {
+            LoginTests.SetServer(phone, server);
+            LoginTests.LogIn(phone, "secret");
+            server.StopAsync().Wait();
+            var sync = Utils.Locator.Sync;
+            int ended = 0;
+            sync.WorkEnded += (s, e) => ended++;
+            Task first = null, second = null;
+            UiThread.Invoke(() => first = sync.Sync());
+            Thread.Sleep(2000);
+            UiThread.Invoke(() => { sync.CancelCommand.Execute(null); second = sync.Sync(); });
+
+            Task.WaitAll(first, second);
+
+            phone.Command("screen");
+            Assert.Equal(1, ended);
         }
 
         [Fact]
