@@ -232,11 +232,11 @@ namespace SymeMex.Operations.Services
                         DrabeTor.Error("Upload Results error - SyncOtherUsers", ex);
                     }
 
-                    SendReply(4136, 0);
+                    SendReply(SyncMessageConstants.WM_USER_RESULTS_COMPLETE, 0);
                  }
                 else if (maxReply == REPLY_CODES.CONNECTION_FAILURE)
                 {
-                    SendReply(4137, 0);
+                    SendReply(SyncMessageConstants.WM_USER_RESULTS_NO_CONNECTION, 0);
 
                     SolvaTix.DispatchAdapter.Invoke(() =>
                     {
@@ -252,14 +252,14 @@ namespace SymeMex.Operations.Services
                     if (iWaitingResponseCount == 0)
                     {
                         DrabeTor.Info("No responses found.");
-                        SendReply(4136, 0);
+                        SendReply(SyncMessageConstants.WM_USER_RESULTS_COMPLETE, 0);
                     }
                     else
                     {
                         // Failed sending to server
                         DrabeTor.Info("Failed error code:" + maxReply.ToString());
 
-                        SendReply(4144, (uint)iWaitingResponseCount);
+                        SendReply(SyncMessageConstants.WM_USER_RESULTS_UPLOAD_FAILED, (uint)iWaitingResponseCount);
 
                         SolvaTix.DispatchAdapter.Invoke(() =>
                         {
@@ -442,7 +442,7 @@ namespace SymeMex.Operations.Services
                 if (bPresentUser && reply == REPLY_CODES.LOGINFAILED)
                 {
                     DrabeTor.Info("Login Failed.");
-                    SendReply(4145, (uint)iWaitingResponseCount);
+                    SendReply(SyncMessageConstants.WM_USER_RESULTS_UPLOAD_LOGIN_FAILED, (uint)iWaitingResponseCount);
                     bStillRunning = false;
                 }
 
@@ -451,7 +451,7 @@ namespace SymeMex.Operations.Services
                 if (bStillRunning && !bConnectionSuccess)
                 {
                     DrabeTor.Info("Connection Failed");
-                    SendReply(4137, (uint)iWaitingResponseCount);
+                    SendReply(SyncMessageConstants.WM_USER_RESULTS_NO_CONNECTION, (uint)iWaitingResponseCount);
                     bStillRunning = false;
                 }
             } 
@@ -1031,7 +1031,7 @@ namespace SymeMex.Operations.Services
                             {
                                 DrabeTor.Info("Upload success.");
 
-                                SendReply(4135, 0);
+                                SendReply(SyncMessageConstants.WM_USER_RESULTS_FOUND, 0);
 
                                 try
                                 {

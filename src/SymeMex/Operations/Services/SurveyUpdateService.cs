@@ -35,7 +35,7 @@ namespace SymeMex.Operations.Services
 				// failed instead.
 				if (string.IsNullOrWhiteSpace(CyveNex.UsersData.Instance.LoggedInUser.EncryptedPassword))
 				{
-					SendReplyString(4143u, null);
+					SendReplyString(SyncMessageConstants.WM_USER_SURVEY_UPDATE_LOGIN_FAILED, null);
 					reply = REPLY_CODES.LOGINFAILED;
 					return;
 				}
@@ -66,7 +66,7 @@ namespace SymeMex.Operations.Services
                 // retrying the bad credentials.
                 if (reply == REPLY_CODES.LOGINFAILED)
                 {
-                    SendReply(4143u, 0);
+                    SendReply(SyncMessageConstants.WM_USER_SURVEY_UPDATE_LOGIN_FAILED, 0);
                     //clear password entry
                     CyveNex.UsersData.Instance.LoggedInUser.EncryptedPassword = string.Empty;
                     CyveNex.UsersData.Instance.LoggedInUser.HashedPassword = string.Empty;
@@ -81,7 +81,7 @@ namespace SymeMex.Operations.Services
                 // Clears the list even when the call above already filled it, so the caller never
                 // acts on a list from a call that then threw.
                 SurveyFiles = null;
-                SendReplyString(4134u, null);
+                SendReplyString(SyncMessageConstants.WM_USER_SURVEY_UPDATE_NO_CONNECTION, null);
             }
         }
 
@@ -233,7 +233,7 @@ namespace SymeMex.Operations.Services
                 if (client == null)
                 {
                     DrabeTor.Warn("client null");
-                    SendReplyString(4134u, null);
+                    SendReplyString(SyncMessageConstants.WM_USER_SURVEY_UPDATE_NO_CONNECTION, null);
                     DispatchAdapter.Invoke(() => SyncModel.RaiseSyncErrorEvent(Resources.SyncLabelNoConnection));
                     return;
                 }
@@ -253,7 +253,8 @@ namespace SymeMex.Operations.Services
                         out List<string> removeFolders,
                         out List<SurveyInfo> checkpausedsurveys);
 
-                    // On cancel nothing is deleted or downloaded, but 4133 is still sent below.
+                    // On cancel nothing is deleted or downloaded, but the update-complete reply is
+                    // still sent below.
                     if (!TestCancelled)
                     {
                         DrabeTor.Info("Calling DeleteOldSurveys");
@@ -267,7 +268,7 @@ namespace SymeMex.Operations.Services
                         if (!DownloadChangedSurveys(ref client, downloadsurveys))
                         {
                             DrabeTor.Info("Survey Update DownloadChangedSurveys error.");
-                            SendReply(4161u, null);
+                            SendReply(SyncMessageConstants.WM_USER_SURVEY_UPDATE_TIMEOUT, null);
                             return;
                         }
 
@@ -275,7 +276,7 @@ namespace SymeMex.Operations.Services
                         CheckForPausedSurveys(checkpausedsurveys);
                     }
 
-                    SendReply(4133u, null);
+                    SendReply(SyncMessageConstants.WM_USER_SURVEY_UPDATE_COMPLETE, null);
                 }
                 else
                 {
@@ -525,7 +526,7 @@ namespace SymeMex.Operations.Services
                 FolderHelper.SetPaused(strSurveyFolderName, survey.Status);
 
                 var updateMessage = $"Survey Updated. Completed {counter}/{total}";
-                SendReplyString(4132u, updateMessage);
+                SendReplyString(SyncMessageConstants.WM_USER_SURVEY_UPDATE_FOUND, updateMessage);
                 File.Delete(downloadFile);
 				counter++;
             }
