@@ -806,7 +806,7 @@ namespace SymeMex.Operations.Services
 
                                         // The data is rebuilt as prefix + replaced block + rest.
                                         // Positions after the block shift, which is why the next
-                                        // search at 722 runs on the new string.
+                                        // search below runs on the new string.
                                         strData = strData.Substring(0, hasThisTag) + encryptedSurveyAndData + post; 
 
                                         // This search starts from the old tag position. The
