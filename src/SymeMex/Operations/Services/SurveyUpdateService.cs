@@ -459,8 +459,8 @@ namespace SymeMex.Operations.Services
                 DrabeTor.Info("Copy out Response before deleting: " + strRemoveFolders[i]);
                 // The survey folder sits in Users/<user folder>/Surveys: the user folder's name is
                 // the key for the user lookup.
-                string surveyId = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(strRemoveFolders[i])));
-                ResultsUploadService.CopyOutResponse(UsersData.Instance.GetUserDetails(surveyId), strRemoveFolders[i], FolderHelper.ResponsesFolder);
+                string userFolder = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(strRemoveFolders[i])));
+                ResultsUploadService.CopyOutResponse(UsersData.Instance.GetUserDetails(userFolder), strRemoveFolders[i], FolderHelper.ResponsesFolder);
 
                 DrabeTor.Info("Delete Survey:" + strRemoveFolders[i]); 
                 // Deleting after the copy means a failed copy still loses the survey files.
