@@ -163,7 +163,7 @@ namespace SymeMex.Operations.Services
         /// <param name="password">Password</param>
         public static void RemoteLogin(string username, string password)
         {
-            bool bUsedReLogin = false;
+            bool bLoginOk = false;
             string url = "";
             // Starts as SUCCESS so the fixed-URL and settings-URL paths go straight on to the
             // server login.
@@ -212,11 +212,11 @@ namespace SymeMex.Operations.Services
                 bool bAttemptReLogin;
                 // At most one retry: a USER_MOVED reply with a new server address sets
                 // bAttemptReLogin, and the second result is final.
-                bUsedReLogin = AttemptRemoteLogin(user, out replyCodeLogin, out bAttemptReLogin);
+                bLoginOk = AttemptRemoteLogin(user, out replyCodeLogin, out bAttemptReLogin);
                 if (bAttemptReLogin)
-                    bUsedReLogin = AttemptRemoteLogin(user, out replyCodeLogin, out bAttemptReLogin);
+                    bLoginOk = AttemptRemoteLogin(user, out replyCodeLogin, out bAttemptReLogin);
                 // LoginOK comes from the last attempt only.
-                LoginViewModel.LoginOK = bUsedReLogin;
+                LoginViewModel.LoginOK = bLoginOk;
 
             }
 
