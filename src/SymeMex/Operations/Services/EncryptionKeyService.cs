@@ -30,10 +30,10 @@ namespace SymeMex.Operations.Services
             bool retval = false;
             try
             {
-                int x = client.IntGetEncryptionKey(Currentuser.UserName, Currentuser.EncryptedPassword, out Serial, out PublicKey);
+                int iReply = client.IntGetEncryptionKey(Currentuser.UserName, Currentuser.EncryptedPassword, out Serial, out PublicKey);
                 // Only a service result of zero counts as success; any other code returns false
                 // with whatever the service wrote into the out values.
-                retval = (x == 0);
+                retval = (iReply == 0);
             }
             catch (Exception ex) when (!(ex is EndpointNotFoundException || ex is WebException))
             {
