@@ -413,8 +413,7 @@ namespace SymeMex.Operations.Services
             CopyResponsesFromAllSurveys(user, Path.Combine(strUserFolder, "Surveys"), strResponsesFolder);
 
             DrabeTor.Info("About to actually send results.");
-            bool bStillRunning = DoUpload(bPresentUser, user, strResponsesFolder, client, ref reply);
-            return bStillRunning;
+            return DoUpload(bPresentUser, user, strResponsesFolder, client, ref reply);
         }
 
         private static bool DoUpload(bool bPresentUser, User user, string strResponsesFolder, SyncServiceClient client, ref REPLY_CODES reply)
