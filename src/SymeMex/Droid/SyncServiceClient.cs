@@ -278,13 +278,6 @@ namespace SymeMex.Droid {
             return base.Invoke<GetCapabilitiesRequest, GetCapabilitiesResponse>(invokeInfo, request);
         }
         
-        public void IntGetSurveysAvailable(out CyveNex.WebServices.ServerCapability[] capabilities, out int errorCode) {
-            GetCapabilitiesRequest request = new GetCapabilitiesRequest();
-            GetCapabilitiesResponse inValue = GetCapabilities(request);
-            capabilities = inValue.capabilities;
-            errorCode = inValue.ErrorCode;
-        }
-        
         private IntUploadResultsResponse IntUploadResults(IntUploadResultsRequest request) {
             Microsoft.Tools.ServiceModel.CFClientBase<WebServiceSurveysSoap>.CFInvokeInfo invokeInfo = new Microsoft.Tools.ServiceModel.CFClientBase<WebServiceSurveysSoap>.CFInvokeInfo();
             invokeInfo.Action = "http://www.talvefen.com/IntUploadResults";
