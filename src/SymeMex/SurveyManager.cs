@@ -774,7 +774,7 @@ namespace SymeMex
         {
             if (!File.Exists(fileto) || !bOnlyIfNotExist)
             {
-                byte[] buffer = new byte[65535];
+                byte[] buffer = new byte[SolvaTix.Constants.BUFFER_SIZE];
                 using (System.IO.Stream sout = SolvaTix.AssetManager.Open(strfile))
                 {
                     if (System.IO.File.Exists(fileto))
@@ -784,7 +784,7 @@ namespace SymeMex
                         int iread;
                         do
                         {
-                            iread = sout.Read(buffer, 0, 65535);
+                            iread = sout.Read(buffer, 0, SolvaTix.Constants.BUFFER_SIZE);
                             // The final pass writes zero bytes when Read returns 0, and that ends
                             // the loop.
                             sw.Write(buffer, 0, iread);
