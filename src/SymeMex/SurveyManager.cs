@@ -125,8 +125,8 @@ namespace SymeMex
                             // of 10. "900" gives 15, "300" gives 5, which is raised to 10, and an
                             // unparseable value falls back to 600 seconds, which is 10.
                             int newtimer = ((int.TryParse(keyitem.Value, out updatetimer)) ? updatetimer : 600) / 60;
-                            if (newtimer < 10)
-                                newtimer = 10;
+                            if (newtimer < SolvaTix.Constants.DEFAULT_AUTOSYNC_MIN_TIME)
+                                newtimer = SolvaTix.Constants.DEFAULT_AUTOSYNC_MIN_TIME;
                             Settings.Instance.AutoSyncTime = newtimer;
                             break;
 
