@@ -201,8 +201,7 @@ namespace SupportUploadShared
         private static long GetLogFilesSizIneBytes()
         {
             var txtFiles = Directory.EnumerateFiles(AppData.DataFolder, "*.txt");
-            long total = txtFiles.Sum(x => new FileInfo(x).Length);
-            return total;
+            return txtFiles.Sum(x => new FileInfo(x).Length);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace SymeMex
         /// <summary>
         /// "g" gives the short date and short time in the current culture.
         /// </summary>
-        public string DateString { get { DateTime date = this.Date; return date.ToString("g"); } }
+        public string DateString { get { return this.Date.ToString("g"); } }
 
     }
 
