@@ -261,21 +261,21 @@ namespace SymeMex
                                                         .AddLocationRequest(locationRequest);
                 locationSettingsRequestBuilder.SetAlwaysShow(false);
 
-                var wopaLocationSettingsResult = await Android.Gms.Location.ISettingsApiExtensions.CheckLocationSettingsAsync(Android.Gms.Location.LocationServices.SettingsApi,
+                var locationSettingsResult = await Android.Gms.Location.ISettingsApiExtensions.CheckLocationSettingsAsync(Android.Gms.Location.LocationServices.SettingsApi,
                                                                                                                               _googleApiClient,
                                                                                                                               locationSettingsRequestBuilder.Build());
                 // If the user can fix the settings, the system dialog opens with request code
                 // LocationIntent.
                 // This call still returns false because the status is not Success.
-                if (wopaLocationSettingsResult.Status.StatusCode == Android.Gms.Location.LocationSettingsStatusCodes.ResolutionRequired)
+                if (locationSettingsResult.Status.StatusCode == Android.Gms.Location.LocationSettingsStatusCodes.ResolutionRequired)
                 {
                     // Marks the screen so the return from the dialog can be recognised.
                     SolvaTix.Utils.Locator.Survey.EnteringFrom = Models.Screen.LocationDialog;
-                    wopaLocationSettingsResult.Status.StartResolutionForResult(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, SolvaTix.Constants.LocationIntent);
+                    locationSettingsResult.Status.StartResolutionForResult(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, SolvaTix.Constants.LocationIntent);
                 }
 
-                OK = wopaLocationSettingsResult.Status.StatusCode == Android.Gms.Common.Apis.CommonStatusCodes.Success;
-                DrabeTor.Info("Device Location Setting result: " + wopaLocationSettingsResult.Status.StatusCode.ToString());
+                OK = locationSettingsResult.Status.StatusCode == Android.Gms.Common.Apis.CommonStatusCodes.Success;
+                DrabeTor.Info("Device Location Setting result: " + locationSettingsResult.Status.StatusCode.ToString());
             }
             catch (Exception ex)
             {
