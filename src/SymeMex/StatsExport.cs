@@ -29,9 +29,9 @@ namespace SymeMex
             {
                 string exportName = string.Empty;
                 // get path
-                SaveToLocation ddd = new SaveToLocation();
+                SaveToLocation saveLocation = new SaveToLocation();
                 // Nothing is written and no message is shown when no location is returned.
-                bool res = ddd.GetStatsFileLocation(out exportName);
+                bool res = saveLocation.GetStatsFileLocation(out exportName);
                 // save to local
                 if (res)
                 {
@@ -147,7 +147,7 @@ namespace SymeMex
             try
             {
                 string strTRColor;
-                string strDebug;
+                string strRow;
 
                 if (SolvaTix.Utils.Locator.Stats.ShowSummary)
                 {
@@ -168,18 +168,18 @@ namespace SymeMex
                         }
                         strTRColor += "\">";
 
-                        strDebug = strTRColor;
-                        strDebug += "<td>";
-                        strDebug += ss.User;
-                        strDebug += "</td><td>";
-                        strDebug += ss.SurveyName;
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.Completed;
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.Uploaded;
-                        strDebug += "</td></tr>";
+                        strRow = strTRColor;
+                        strRow += "<td>";
+                        strRow += ss.User;
+                        strRow += "</td><td>";
+                        strRow += ss.SurveyName;
+                        strRow += "</td><td align=\"center\">";
+                        strRow += ss.Completed;
+                        strRow += "</td><td align=\"center\">";
+                        strRow += ss.Uploaded;
+                        strRow += "</td></tr>";
 
-                        lst_html.Add(strDebug);
+                        lst_html.Add(strRow);
 
                         isOdd = !isOdd;
                     }
@@ -214,23 +214,23 @@ namespace SymeMex
                         }
                         strTRColor += "\">";
 
-                        strDebug = strTRColor;
-                        strDebug += "<td align=\"center\">";
-                        strDebug += ss.Date.ToString("dd/MM/yyyy");
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.Date.ToString("HH:mm:ss");
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.User;
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += ss.SurveyName;
-                        strDebug += "</td><td align=\"center\">";
-                        strDebug += strType;
-                        strDebug += ss.Type.ToString();
-                        strDebug += strEnd;
-                        strDebug += ss.Count.ToString();
-                        strDebug += "</td></tr>";
+                        strRow = strTRColor;
+                        strRow += "<td align=\"center\">";
+                        strRow += ss.Date.ToString("dd/MM/yyyy");
+                        strRow += "</td><td align=\"center\">";
+                        strRow += ss.Date.ToString("HH:mm:ss");
+                        strRow += "</td><td align=\"center\">";
+                        strRow += ss.User;
+                        strRow += "</td><td align=\"center\">";
+                        strRow += ss.SurveyName;
+                        strRow += "</td><td align=\"center\">";
+                        strRow += strType;
+                        strRow += ss.Type.ToString();
+                        strRow += strEnd;
+                        strRow += ss.Count.ToString();
+                        strRow += "</td></tr>";
 
-                        lst_html.Add(strDebug);
+                        lst_html.Add(strRow);
 
                         isOdd = !isOdd;
                     }
