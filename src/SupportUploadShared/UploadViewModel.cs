@@ -131,7 +131,7 @@ namespace SupportUploadShared
             long fileSize = 0;
             try
             {
-                fileSize = GetLogFilesSizIneBytes();
+                fileSize = GetLogFilesSizeInBytes();
 
             }
             catch (Exception ex)
@@ -153,7 +153,7 @@ namespace SupportUploadShared
         {
             // This call is outside the try block, so an error reading the log files is not caught
             // by the handler below.
-            long fileSize = GetLogFilesSizIneBytes();
+            long fileSize = GetLogFilesSizeInBytes();
             //get directories 
             try
             {
@@ -198,7 +198,7 @@ namespace SupportUploadShared
         /// Only .txt files in the top level are summed, so each label is a whole number of KB
         /// rounded down by the division by 1024.
         /// </summary>
-        private static long GetLogFilesSizIneBytes()
+        private static long GetLogFilesSizeInBytes()
         {
             var txtFiles = Directory.EnumerateFiles(AppData.DataFolder, "*.txt");
             return txtFiles.Sum(x => new FileInfo(x).Length);
