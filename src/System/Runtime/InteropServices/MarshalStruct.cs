@@ -14,11 +14,11 @@ namespace System.Runtime.InteropServices
     {
         public static IntPtr StructureToPtr(object structure)
         {
-            FieldInfo[] f = structure.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField);
+            FieldInfo[] fields = structure.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField);
 
             int size = 0;
 
-            foreach (FieldInfo field in f)
+            foreach (FieldInfo field in fields)
             {
                 if (field.FieldType == typeof(string))
                     size += Marshal.SizeOf(typeof(IntPtr));
@@ -39,7 +39,7 @@ namespace System.Runtime.InteropServices
             myStringsForObject.Add(pnt, myStrings);
 
             int offset = 0;
-            foreach (FieldInfo field in f)
+            foreach (FieldInfo field in fields)
             {
                 object value = null;
 
