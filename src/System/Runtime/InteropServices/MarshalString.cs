@@ -30,9 +30,9 @@ namespace System.Runtime.InteropServices
             // Appending the terminator before encoding makes it part of the pinned buffer.
             filePath += '\0';
 
-            byte[] ASCIIBytes = new UTF8Encoding().GetBytes(filePath);
+            byte[] utf8Bytes = new UTF8Encoding().GetBytes(filePath);
 
-            GCHandle handle = GCHandle.Alloc(ASCIIBytes, GCHandleType.Pinned);
+            GCHandle handle = GCHandle.Alloc(utf8Bytes, GCHandleType.Pinned);
 
             IntPtr ptr = handle.AddrOfPinnedObject();
             myStringsForObject.Add(handle);
@@ -63,9 +63,9 @@ namespace System.Runtime.InteropServices
             filePath += '\0';
 
             // The terminator encodes to four zero bytes here.
-            byte[] ASCIIBytes = new UTF32Encoding().GetBytes(filePath);
+            byte[] utf32Bytes = new UTF32Encoding().GetBytes(filePath);
 
-            GCHandle handle = GCHandle.Alloc(ASCIIBytes, GCHandleType.Pinned);
+            GCHandle handle = GCHandle.Alloc(utf32Bytes, GCHandleType.Pinned);
 
             IntPtr ptr = handle.AddrOfPinnedObject();
             myStringsForObject.Add(handle);
