@@ -15,8 +15,8 @@ namespace SymeMex.UI
         public EventHandler TouchUpEvent { get; set; }
         public Slider()
         {
-            TouchDownEvent = (a, b) => { TouchDown?.Invoke(this, EventArgs.Empty); };
-            TouchUpEvent = (a, b) => { TouchUp?.Invoke(this, EventArgs.Empty); };
+            TouchDownEvent = (sender, e) => { TouchDown?.Invoke(this, EventArgs.Empty); };
+            TouchUpEvent = (sender, e) => { TouchUp?.Invoke(this, EventArgs.Empty); };
         }
 	}
 
