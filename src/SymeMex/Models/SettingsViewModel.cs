@@ -104,7 +104,7 @@ namespace SymeMex.Models
         private SubmitMessage _submitMessageType;
         private string _submitMessage;
         private string _submitHeading;
-        private bool _submitMessageReadOnly;
+        private bool _submitMessageEnabled;
 
         private bool _useSurveySettings;
         private bool _useTimeout;
@@ -172,15 +172,15 @@ namespace SymeMex.Models
         }
 
         /// <summary>
-        /// Despite the field name, true means the message can be edited, which is only the case for
+        /// True means the message can be edited, which is only the case for
         /// the custom type.
         /// </summary>
         public bool SubmitMessageEnabled
         {
-            get { return _submitMessageReadOnly; }
+            get { return _submitMessageEnabled; }
             set
             {
-                _submitMessageReadOnly = value;
+                _submitMessageEnabled = value;
                 RaisePropertyChanged("SubmitMessageEnabled");
             }
         }
