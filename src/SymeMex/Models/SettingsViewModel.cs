@@ -352,7 +352,7 @@ namespace SymeMex.Models
             }
         }
 
-        public bool HideBiometricsSction
+        public bool HideBiometricsSection
         {
             get
             {
@@ -505,7 +505,7 @@ namespace SymeMex.Models
         #endregion Sync Settings
 
         #region Survey Settings
-        public bool ValidatSurveySettings()
+        public bool ValidateSurveySettings()
         {
             bool bCanSave = true;
 
@@ -525,7 +525,7 @@ namespace SymeMex.Models
 
         public bool SaveSurveySettings()
         {
-            if (!ValidatSurveySettings()) return false;
+            if (!ValidateSurveySettings()) return false;
 
             Settings.Instance.UseSurveySettings = UseSurveySettings;
             Settings.Instance.UseIdleTimeout = UseIdleTimeout;
