@@ -204,8 +204,8 @@ namespace SymeMex.Models
         {
             // Any property change re-queries both commands, so the buttons track the field
             // contents and the running flag.
-            PropertyChanged += (a, b) => LoginCommand.ChangeCanExecute();
-            PropertyChanged += (a, b) => CancelCommand.ChangeCanExecute();
+            PropertyChanged += (sender, e) => LoginCommand.ChangeCanExecute();
+            PropertyChanged += (sender, e) => CancelCommand.ChangeCanExecute();
             // Called after the handlers are attached so the initial resets also refresh the
             // commands.
             ClearFields();

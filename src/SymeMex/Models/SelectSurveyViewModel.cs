@@ -144,15 +144,15 @@ namespace SymeMex.Models
             // managed on the device.
             if (Settings.Instance.DemoMode)
             {
-                var list = new List<SurveyData>();
-                list.Add(new SurveyData()
+                var demoSurveys = new List<SurveyData>();
+                demoSurveys.Add(new SurveyData()
                 {
                     folder = FolderHelper.GetDemoSurveyFolder(),
                     displayname = DemoSurveyOneName,
                     name = DemoSurveyOneFile,
                     msf = DemoSurveyOneFile + ".msf"
                 });
-                list.Add(new SurveyData()
+                demoSurveys.Add(new SurveyData()
                 {
                     folder = FolderHelper.GetDemoSurveyFolder(),
                     displayname = DemoSurveyTwoName,
@@ -160,7 +160,7 @@ namespace SymeMex.Models
                     msf = DemoSurveyTwoFile + ".msf"
                 });
 
-                Surveys = list;
+                Surveys = demoSurveys;
             }
             else
             {

@@ -16,13 +16,13 @@ namespace SymeMex.Models
         private T CreateViewModel<T>() where T : new()
         {
             Type type = typeof(T);
-            object serviceInstance;
-            if (!viewModels.TryGetValue(type, out serviceInstance))
+            object viewModel;
+            if (!viewModels.TryGetValue(type, out viewModel))
             {
-                serviceInstance = new T();
-                viewModels[type] = serviceInstance;
+                viewModel = new T();
+                viewModels[type] = viewModel;
             }
-            return (T)serviceInstance;
+            return (T)viewModel;
         }
 
         public LoginViewModel Login
