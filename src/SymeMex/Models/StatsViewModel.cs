@@ -177,8 +177,7 @@ namespace SymeMex.Models
                 // minus 30 days are kept. Zero days keeps everything.
                 if (Settings.Instance.StatsDoDelete && Settings.Instance.StatisticsDays > 0)
                 {
-                    var d = DateTime.Today;
-                    var cutoffDate = d.AddDays(-Settings.Instance.StatisticsDays);
+                    var cutoffDate = DateTime.Today.AddDays(-Settings.Instance.StatisticsDays);
                     statsData = statsData.Where(s => s.Date > cutoffDate).ToList();
                 }
 
