@@ -335,7 +335,7 @@ namespace SymeMex.Models
                 }
                 if (alerts.Count > 0)
                 {
-                    using (StreamWriter writer = new StreamWriter(Path.Combine(folder, Guid.NewGuid().ToString() + ".EmailAlerts")))
+                    using (StreamWriter writer = new StreamWriter(Path.Combine(folder, Guid.NewGuid().ToString() + Constants.EMAIL_ALERTS_EXT)))
                     {
                         new XmlSerializer(typeof(List<CEmailAlert>)).Serialize(writer, alerts);
                     }

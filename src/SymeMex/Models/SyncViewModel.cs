@@ -319,9 +319,9 @@ namespace SymeMex.Models
 
                     // Uses <= rather than <, so exactly 10 also lands here; the result is
                     // unchanged because it stays 10.
-                    if (Settings.Instance.UseSubsServer && syncTime <= 10)
+                    if (Settings.Instance.UseSubsServer && syncTime <= Constants.DEFAULT_AUTOSYNC_MIN_TIME)
                     {
-                        syncTime = 10; // Min 10 minutes
+                        syncTime = Constants.DEFAULT_AUTOSYNC_MIN_TIME; // Min 10 minutes
                     }
 
                     DrabeTor.Info($"Setting sync time to {syncTime} minutes");
