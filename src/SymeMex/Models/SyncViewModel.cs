@@ -447,8 +447,7 @@ namespace SymeMex.Models
 
                     IsAutoSyncTimerRunning = false;
                     // StartAutoSync is raised only when the full interval passed uncancelled.
-                    // Presumably the page handler calls Sync again, which would make this a
-                    // repeating loop.
+                    // XFormsApp's handler then starts the next sync when CanAutoSync allows, so the syncs repeat.
                     if (!token.IsCancellationRequested)
                         RaiseStartAutoSyncEvent();
                 }
