@@ -9,7 +9,7 @@ using static SymeMex.Localisation.Resources;
 namespace SymeMex.Models
 {
     /// <summary>
-    /// View model for the <see cref="ShellPage" />.
+    /// View model for the <see cref="UI.SelectSurveyUI" />.
     /// </summary>
     public class SelectSurveyViewModel : BaseViewModel
     {

@@ -93,7 +93,7 @@ namespace SymeMex.Models
     }
 
 	/// <summary>
-	/// View model for the <see cref="SettingsPage" />.
+	/// View model for the <see cref="UI.SettingsUI" />.
 	/// </summary>
 	public class SettingsViewModel : BaseViewModel
 	{

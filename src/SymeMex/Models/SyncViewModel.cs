@@ -11,7 +11,7 @@ using static SymeMex.Localisation.Resources;
 namespace SymeMex.Models
 {
     /// <summary>
-    /// View model for the <see cref="SyncPage"/>.
+    /// View model for the sync bar of the <see cref="UI.SelectSurveyUI"/>.
     /// </summary>
     public class SyncViewModel : BaseViewModel
     {
