@@ -93,7 +93,7 @@ namespace SymeMex.Models
     }
 
 	/// <summary>
-	/// View model for the <see cref="SettingsPage" />.
+	/// View model for the <see cref="UI.SettingsUI" />.
 	/// </summary>
 	public class SettingsViewModel : BaseViewModel
 	{
@@ -104,7 +104,7 @@ namespace SymeMex.Models
         private SubmitMessage _submitMessageType;
         private string _submitMessage;
         private string _submitHeading;
-        private bool _submitMessageReadOnly;
+        private bool _submitMessageEnabled;
 
         private bool _useSurveySettings;
         private bool _useTimeout;
@@ -172,15 +172,15 @@ namespace SymeMex.Models
         }
 
         /// <summary>
-        /// Despite the field name, true means the message can be edited, which is only the case for
+        /// True means the message can be edited, which is only the case for
         /// the custom type.
         /// </summary>
         public bool SubmitMessageEnabled
         {
-            get { return _submitMessageReadOnly; }
+            get { return _submitMessageEnabled; }
             set
             {
-                _submitMessageReadOnly = value;
+                _submitMessageEnabled = value;
                 RaisePropertyChanged("SubmitMessageEnabled");
             }
         }
@@ -352,7 +352,7 @@ namespace SymeMex.Models
             }
         }
 
-        public bool HideBiometricsSction
+        public bool HideBiometricsSection
         {
             get
             {
@@ -505,7 +505,7 @@ namespace SymeMex.Models
         #endregion Sync Settings
 
         #region Survey Settings
-        public bool ValidatSurveySettings()
+        public bool ValidateSurveySettings()
         {
             bool bCanSave = true;
 
@@ -525,7 +525,7 @@ namespace SymeMex.Models
 
         public bool SaveSurveySettings()
         {
-            if (!ValidatSurveySettings()) return false;
+            if (!ValidateSurveySettings()) return false;
 
             Settings.Instance.UseSurveySettings = UseSurveySettings;
             Settings.Instance.UseIdleTimeout = UseIdleTimeout;

@@ -11,7 +11,7 @@ using static SymeMex.Localisation.Resources;
 namespace SymeMex.Models
 {
     /// <summary>
-    /// View model for the <see cref="SyncPage"/>.
+    /// View model for the sync bar of the <see cref="UI.SelectSurveyUI"/>.
     /// </summary>
     public class SyncViewModel : BaseViewModel
     {
@@ -319,9 +319,9 @@ namespace SymeMex.Models
 
                     // Uses <= rather than <, so exactly 10 also lands here; the result is
                     // unchanged because it stays 10.
-                    if (Settings.Instance.UseSubsServer && syncTime <= 10)
+                    if (Settings.Instance.UseSubsServer && syncTime <= Constants.DEFAULT_AUTOSYNC_MIN_TIME)
                     {
-                        syncTime = 10; // Min 10 minutes
+                        syncTime = Constants.DEFAULT_AUTOSYNC_MIN_TIME; // Min 10 minutes
                     }
 
                     DrabeTor.Info($"Setting sync time to {syncTime} minutes");
@@ -447,8 +447,7 @@ namespace SymeMex.Models
 
                     IsAutoSyncTimerRunning = false;
                     // StartAutoSync is raised only when the full interval passed uncancelled.
-                    // Presumably the page handler calls Sync again, which would make this a
-                    // repeating loop.
+                    // XFormsApp's handler then starts the next sync when CanAutoSync allows, so the syncs repeat.
                     if (!token.IsCancellationRequested)
                         RaiseStartAutoSyncEvent();
                 }
