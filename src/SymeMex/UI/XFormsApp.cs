@@ -210,7 +210,7 @@ namespace SymeMex.UI
                         "   logged in:" + UsersData.Instance.IsLoggedIn().ToString() + "\n" +
                         "   remember me enabled: " + Settings.Instance.RememberMe.ToString() + "\n" +
                         "   Demo version:" + Settings.Instance.DemoMode.ToString() + "\n" +
-                        "   Elapsed:" + (System.Environment.TickCount / 1000 - TickCount) + " of " + 60 + "\n" +
+                        "   Elapsed:" + (System.Environment.TickCount / 1000 - TickCount) + " of " + SolvaTix.Constants._TIME_LOGIN + "\n" +
                         "   App timeout enabled: " + Settings.Instance.EnableAppTimeout.ToString() + "\n" +
                         "   Showing Login TimeOut page: " + ShowingLoginPage.ToString());
 
@@ -220,7 +220,7 @@ namespace SymeMex.UI
             // 1000 s, resumed at 1075 s, elapsed 75, so the overlay appears.
             if (!ShowingLoginPage && ((!UsersData.Instance.IsLoggedIn()) ||
                 (!Settings.Instance.RememberMe && !Settings.Instance.DemoMode &&
-                ((System.Environment.TickCount / 1000 - TickCount) >= 60) && Settings.Instance.EnableAppTimeout)))
+                ((System.Environment.TickCount / 1000 - TickCount) >= SolvaTix.Constants._TIME_LOGIN) && Settings.Instance.EnableAppTimeout)))
             {
                 DrabeTor.Info("All conditions met. Showing Login Appear page.");
                 NavigationPage.Navigation.PushModalAsync(new LoginAppear());
