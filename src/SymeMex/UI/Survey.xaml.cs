@@ -137,22 +137,22 @@ namespace SymeMex.UI
 
      // Two handlers per button: one closes the popup, the other acts. Both are added before the
      // dialog is pushed.
-     timeoutContent.OKClickEvent += async (sender, obj) =>
+     timeoutContent.OKClickEvent += async (sender, args) =>
      {
       await PopupNavigation.Instance.PopAsync(true);
      };
      DrabeTor.Info("assigned OK button basic functionality.");
-     timeoutContent.OKClickEvent += (sender, obj) =>
+     timeoutContent.OKClickEvent += (sender, args) =>
      {
       TimeoutOk();
      };
      DrabeTor.Info("assigned OK button function");
-     timeoutContent.CancelClickEvent += async (sender, obj) =>
+     timeoutContent.CancelClickEvent += async (sender, args) =>
      {
       await PopupNavigation.Instance.PopAsync(true);
      };
      DrabeTor.Info("assigned cancel button basic functionality.");
-     timeoutContent.CancelClickEvent += (sender, obj) =>
+     timeoutContent.CancelClickEvent += (sender, args) =>
      {
       TimeoutCancel();
      };
@@ -273,15 +273,15 @@ namespace SymeMex.UI
    }
    var configurations = options.ToArray();
                 
-   string x = await DisplayActionSheet("Select "+Locator.Survey.MediaData.TypeOfUpload.ToString() +" Source",  Localisation.Resources.ButtonTextCancel, null, configurations);
+   string choice = await DisplayActionSheet("Select "+Locator.Survey.MediaData.TypeOfUpload.ToString() +" Source",  Localisation.Resources.ButtonTextCancel, null, configurations);
 
-   if (x == Localisation.Resources.ButtonTextCancel)
+   if (choice == Localisation.Resources.ButtonTextCancel)
    {
     StartTimer();
    }
    else
    {
-    var source = SourceSelection.SourceTypeEnum(x);
+    var source = SourceSelection.SourceTypeEnum(choice);
     await GetUploadFile(source);
    }
   }
@@ -338,16 +338,16 @@ namespace SymeMex.UI
      }
      break;
     case SourceType.Microphone:
-     string file1 = String.Empty;
+     string audioFile = String.Empty;
      if (Locator.Survey.Attachments.ContainsKey(Locator.Survey.MediaData.FieldId))
      {
-      file1 = Locator.Survey.Attachments[Locator.Survey.MediaData.FieldId];
-      if (!File.Exists(file1))
+      audioFile = Locator.Survey.Attachments[Locator.Survey.MediaData.FieldId];
+      if (!File.Exists(audioFile))
       {
-       file1 = String.Empty;
+       audioFile = String.Empty;
       }
      }
-     await GoToMediaScreen(file1, Locator.Survey.MediaData.TypeOfUpload);
+     await GoToMediaScreen(audioFile, Locator.Survey.MediaData.TypeOfUpload);
      break;
    }
   }

@@ -81,7 +81,7 @@ namespace SymeMex.UI
         {
             // Stays false if the loop never runs, as when power saving or a failed animation sets
             // Static first.
-            bool x = false;
+            bool cancelled = false;
 
             if (AppData.Battery.IsPowerSaving)
             {
@@ -105,13 +105,13 @@ namespace SymeMex.UI
                 // Each turn runs 0 to 360 over 800 ms linearly, and the loop re-checks the state
                 // between turns, so SetTick, SetStatic or SetBlank stop spinning only after the
                 // current turn completes.
-                x = await this.imgSpinner.RotateTo(360, 800, Easing.Linear);
+                cancelled = await this.imgSpinner.RotateTo(360, 800, Easing.Linear);
                 // Resetting to 0 keeps the next RotateTo(360) a full turn; without it the target
                 // would already be reached.
                 this.imgSpinner.Rotation = 0;
             }
 
-            return x;
+            return cancelled;
         }
     }
 }
