@@ -128,7 +128,7 @@ namespace SymeMex.UI.Controls
                 }
             else
                 {
-                SolvaTix.DispatchAdapter.Invoke(new Action(ReloadMessage));
+                SolvaTix.DispatchAdapter.Invoke(ReloadMessage);
                 }
             }
 
