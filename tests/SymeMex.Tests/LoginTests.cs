@@ -217,7 +217,8 @@ namespace SymeMex.Tests
             Assert.Contains("[entry txtUsername] bob", screen);
             Assert.DoesNotContain("[button buttonLogin]", screen);
             phone.Command("type txtPassword secret");
-            Assert.Contains("[button buttonLogin] bob", phone.Command("tap " + Res.LoginButtonText));
+            phone.Command("tap " + Res.LoginButtonText);
+            Assert.Contains("[button buttonLogin] bob", phone.WaitFor("[button buttonLogin] bob", 10));
         }
     }
 }
