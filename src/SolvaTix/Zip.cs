@@ -59,8 +59,8 @@ namespace SolvaTix
         {
             using (ZipArchive archive = ZipFile.OpenRead(zipFilePath))
             {
-                hasEmailAlert = archive.Entries.Any(e => e.Name.EndsWith(".EmailAlerts"));
-                hasAttachment = archive.Entries.Any(e => !e.Name.EndsWith(".EmailAlerts") && !e.Name.EndsWith(".txt"));
+                hasEmailAlert = archive.Entries.Any(e => e.Name.EndsWith(Constants.EMAIL_ALERTS_EXT));
+                hasAttachment = archive.Entries.Any(e => !e.Name.EndsWith(Constants.EMAIL_ALERTS_EXT) && !e.Name.EndsWith(".txt"));
             }
         }
     }

@@ -535,7 +535,7 @@ namespace SymeMex.Operations.Services
 
             // Alert files are found by the ".EmailAlerts" suffix in the survey folder. The flag
             // later stops the upload when the server does not report alert support.
-            foreach (string emailAlertFile in Directory.GetFiles(strOriginalSurveyFolder).Where(f => f.EndsWith(".EmailAlerts")))
+            foreach (string emailAlertFile in Directory.GetFiles(strOriginalSurveyFolder).Where(f => f.EndsWith(Constants.EMAIL_ALERTS_EXT)))
             {
                 lstFiles.Add(emailAlertFile);
                 bContainsEmailAlerts = true;
@@ -838,7 +838,7 @@ namespace SymeMex.Operations.Services
                                 File.Delete(strResponsesFileName);
                                 File.Delete(Path.Combine(strFolder, "attachments.txt"));
 
-                                foreach (var emailAlertFile in Directory.GetFiles(strFolder).Where(f => f.EndsWith(".EmailAlerts")))
+                                foreach (var emailAlertFile in Directory.GetFiles(strFolder).Where(f => f.EndsWith(Constants.EMAIL_ALERTS_EXT)))
                                 {
                                     File.Delete(emailAlertFile);
                                 }
